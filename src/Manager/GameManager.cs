@@ -1,0 +1,646 @@
+using System.Globalization;
+using System.Text.Json;
+using SocketEngine.Extensions;
+
+namespace SocketEngine.Manager;
+public class GameManager
+{
+	private readonly string _file;
+	/// <summary>
+	/// Tallies nest as year -&gt; month -&gt; day -&gt; lower-cased nick -&gt; field -&gt; value. A
+	/// player's field map may also hold "__name__" with the nick as it was first written, which the
+	/// top lists show instead of the lowered key.
+	/// </summary>
+	private Dictionary<int, Dictionary<int, Dictionary<int, Dictionary<string, Dictionary<string, object>>>>> points = new Dictionary<int, Dictionary<int, Dictionary<int, Dictionary<string, Dictionary<string, object>>>>>();
+	private List<Colors> colors = new List<Colors>() {Colors.LightBlue, Colors.Red, Colors.Orange, Colors.Black, Colors.Blue, Colors.Green, Colors.Brown, Colors.Purple, Colors.Cyan, Colors.Grey}; 
+	public GameManager(string file)
+	{
+		_file = file;
+		load();
+	}
+	
+	/// <summary>
+	/// Replaces the in-memory tallies with the file's contents. This is a reload, so anything not
+	/// yet saved is lost.
+	/// </summary>
+	public void load()
+	{
+		points.Clear();
+		if (File.Exists(_file))
+		{
+			try
+			{
+				// Any read or parse failure leaves the store empty after the Clear above. The next
+				// save then overwrites the file with only what was added since.
+				points = JsonSerializer.Deserialize<Dictionary<int, Dictionary<int, Dictionary<int, Dictionary<string, Dictionary<string, object>>>>>>(File.ReadAllText(_file));
+			}
+			catch
+			{
+			}
+		}
+	}
+
+	public void save()
+	{
+		File.WriteAllText(_file, JsonSerializer.Serialize(points, new JsonSerializerOptions()
+		{
+			WriteIndented = true
+		}));
+	}
+
+	/// <summary>
+	/// Returns today's value of one field for the user, or 0 when any level is missing.
+	/// </summary>
+	public int getData(IRCUser user, string key = "Point")
+	{
+		int year = DateTime.Now.Year;
+		int month = DateTime.Now.Month;
+		int day = DateTime.Now.Day;
+		string nickLower = user.getNick().ToLower();
+		if (points.ContainsKey(year) && points[year].ContainsKey(month) && points[year][month].ContainsKey(day) && points[year][month][day].ContainsKey(nickLower) && points[year][month][day][nickLower].ContainsKey(key))
+		{
+			string value = points[year][month][day][nickLower][key].ToString();
+			return Convert.ToInt32(value);
+		}
+
+		return 0;
+	}
+
+	/// <summary>
+	/// Returns today's tallies for all players, highest first. Every player with an entry for today
+	/// is listed, with 0 when the field is absent.
+	/// </summary>
+	public Dictionary<string, int> getDataDailySorted(string key = "Point")
+	{
+		int year = DateTime.Now.Year;
+		int month = DateTime.Now.Month;
+		int day = DateTime.Now.Day;
+		Logger log = new Logger(true);
+		log.ShowError("dd/mm/yy"+day.ToString()+"/"+month.ToString()+"/"+year.ToString(), true);
+		Dictionary<string, int> dict = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
+		if (points.ContainsKey(year) && points[year].ContainsKey(month) && points[year][month].ContainsKey(day))
+		{
+			foreach (var pair in points[year][month][day])
+			{
+				string name2 = pair.Key;
+				if (pair.Value.ContainsKey("__name__"))
+				{
+					name2 = pair.Value["__name__"].ToString();
+				}
+				int point = 0;
+				if (pair.Value.ContainsKey(key))
+				{
+					point = Convert.ToInt32(pair.Value[key].ToString());
+				}
+				// Add throws if two stored players map to the same display name, ignoring case.
+				dict.Add(name2, point);
+			}
+		}
+
+		return dict.OrderByDescending((KeyValuePair<string, int> x) => x.Value).ToDictionary((KeyValuePair<string, int> x) => x.Key, (KeyValuePair<string, int> x) => x.Value);
+	}
+
+	public Dictionary<string, int> getDailyTop(DateTime startTime, string key = "Point", int N = 0)
+	{
+		int year = startTime.Year;
+		int month = startTime.Month;
+		int day = startTime.Day;
+		Dictionary<string, int> dict = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
+		if (points.ContainsKey(year) && points[year].ContainsKey(month) && points[year][month].ContainsKey(day))
+		{
+			foreach (var pair in points[year][month][day])
+			{
+				string name2 = pair.Key;
+				if (pair.Value.ContainsKey("__name__"))
+				{
+					name2 = pair.Value["__name__"].ToString();
+				}
+				int point = 0;
+				if (pair.Value.ContainsKey(key))
+				{
+					point = Convert.ToInt32(pair.Value[key].ToString());
+				}
+				dict.Add(name2, point);
+			}
+		}
+
+		if (N <= 0)
+		{
+			return dict.OrderByDescending((KeyValuePair<string, int> x) => x.Value).ToDictionary((KeyValuePair<string, int> x) => x.Key, (KeyValuePair<string, int> x) => x.Value);
+		}
+
+		// The sorted result is copied into a new Dictionary before Take. Enumeration order is
+		// relied on to keep the ranking, which holds only while entries are added and never
+		// removed.
+		return dict.OrderByDescending((KeyValuePair<string, int> x) => x.Value).ToDictionary((KeyValuePair<string, int> x) => x.Key, (KeyValuePair<string, int> x) => x.Value).Take(N).ToDictionary((KeyValuePair<string, int> x) => x.Key, (KeyValuePair<string, int> x) => x.Value);
+	}
+
+	public Dictionary<string, int> getMonthlyTop(DateTime startTime, string key = "Point", int N = 0)
+	{
+		int year = startTime.Year;
+		int month = startTime.Month;
+		Dictionary<string, int> dict = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
+		if (points.ContainsKey(year) && points[year].ContainsKey(month))
+		{
+			foreach (var item in points[year][month])
+			{
+				foreach (var pair in points[year][month][item.Key])
+				{
+					string name2 = pair.Key;
+					if (pair.Value.ContainsKey("__name__"))
+					{
+						name2 = pair.Value["__name__"].ToString();
+					}
+					int point = 0;
+					if (pair.Value.ContainsKey(key))
+					{
+						point = Convert.ToInt32(pair.Value[key].ToString());
+					}
+					// The lookup uses the lower-cased storage key but the insert uses the display
+					// name. Both compare case-insensitively here, so the same player's days merge
+					// into one entry when the two differ only in case.
+					if (dict.ContainsKey(pair.Key))
+					{
+						point += dict[pair.Key];
+						dict.Remove(name2);
+					}
+					dict.Add(name2, point);
+				}
+			}
+		}
+
+		if (N <= 0)
+		{
+			return dict.OrderByDescending((KeyValuePair<string, int> x) => x.Value).ToDictionary((KeyValuePair<string, int> x) => x.Key, (KeyValuePair<string, int> x) => x.Value);
+		}
+
+		return dict.OrderByDescending((KeyValuePair<string, int> x) => x.Value).ToDictionary((KeyValuePair<string, int> x) => x.Key, (KeyValuePair<string, int> x) => x.Value).Take(N).ToDictionary((KeyValuePair<string, int> x) => x.Key, (KeyValuePair<string, int> x) => x.Value);
+	}
+
+	public Dictionary<string, int> getWeeklyTop(DateTime startTime, string key = "Point", int N = 0)
+	{
+		Dictionary<string, int> dict = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
+		int year = startTime.Year;
+		int month = startTime.Month;
+		int day = startTime.Day;
+		// The week runs Monday to Sunday. Sunday becomes 7, so on a Wednesday (3) the list holds
+		// Monday and Tuesday (num2 = 2), then Wednesday, then Thursday to Sunday (num = 4). Future
+		// days have no data yet, so they add nothing.
+		int dayOfWeek = (startTime.DayOfWeek == DayOfWeek.Sunday) ? 7 : (int)startTime.DayOfWeek;
+		int num = 7 - dayOfWeek;
+		int num2 = dayOfWeek - 1;
+		List<KeyValuePair<int, KeyValuePair<int, int>>> list = new List<KeyValuePair<int, KeyValuePair<int, int>>>();
+		// Days are built with AddDays, so a week that crosses a month or year boundary reads each
+		// day from the right year and month bucket.
+		for (; num2 > 0; num2--)
+		{
+			DateTime dateTime = startTime.AddDays(num2 * -1);
+			list.Add(new KeyValuePair<int, KeyValuePair<int, int>>(dateTime.Year, new KeyValuePair<int, int>(dateTime.Month, dateTime.Day)));
+		}
+
+		list.Add(new KeyValuePair<int, KeyValuePair<int, int>>(year, new KeyValuePair<int, int>(month, day)));
+		for (; num > 0; num--)
+		{
+			DateTime dateTime2 = startTime.AddDays(num);
+			list.Add(new KeyValuePair<int, KeyValuePair<int, int>>(dateTime2.Year, new KeyValuePair<int, int>(dateTime2.Month, dateTime2.Day)));
+		}
+
+		foreach (KeyValuePair<int, KeyValuePair<int, int>> item in list)
+		{
+			if (!points.ContainsKey(item.Key))
+			{
+				continue;
+			}
+
+			KeyValuePair<int, int> value = item.Value;
+			if (!points[item.Key].ContainsKey(value.Key) || !points[item.Key][value.Key].ContainsKey(value.Value))
+			{
+				continue;
+			}
+
+			foreach (var pair in points[item.Key][value.Key][value.Value])
+			{
+				string name2 = pair.Key;
+				if (pair.Value.ContainsKey("__name__"))
+				{
+					name2 = pair.Value["__name__"].ToString();
+				}
+				int point = 0;
+				if (pair.Value.ContainsKey(key))
+				{
+					point = Convert.ToInt32(pair.Value[key].ToString());
+				}
+				if (dict.ContainsKey(pair.Key))
+				{
+					point += dict[pair.Key];
+					dict.Remove(name2);
+				}
+				dict.Add(name2, point);
+			}
+		}
+
+		if (N <= 0)
+		{
+			return dict.OrderByDescending((KeyValuePair<string, int> x) => x.Value).ToDictionary((KeyValuePair<string, int> x) => x.Key, (KeyValuePair<string, int> x) => x.Value);
+		}
+
+		return dict.OrderByDescending((KeyValuePair<string, int> x) => x.Value).ToDictionary((KeyValuePair<string, int> x) => x.Key, (KeyValuePair<string, int> x) => x.Value).Take(N).ToDictionary((KeyValuePair<string, int> x) => x.Key, (KeyValuePair<string, int> x) => x.Value);
+	}
+
+	public Dictionary<string, int> getYearlyTop(DateTime startTime, string key = "Point", int N = 0)
+	{
+		int year = startTime.Year;
+		Dictionary<string, int> dict = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
+		if (points.ContainsKey(year))
+		{
+			foreach (var item in points[year])
+			{
+				foreach (var item2 in points[year][item.Key])
+				{
+					foreach (var pair in points[year][item.Key][item2.Key])
+					{
+						string name2 = pair.Key;
+						if (pair.Value.ContainsKey("__name__"))
+						{
+							name2 = pair.Value["__name__"].ToString();
+						}
+						int point = 0;
+						if (pair.Value.ContainsKey(key))
+						{
+							point = Convert.ToInt32(pair.Value[key].ToString());
+						}
+						if (dict.ContainsKey(pair.Key))
+						{
+							point += dict[pair.Key];
+							dict.Remove(name2);
+						}
+						dict.Add(name2, point);
+					}
+				}
+			}
+		}
+
+		if (N <= 0)
+		{
+			return dict.OrderByDescending((KeyValuePair<string, int> x) => x.Value).ToDictionary((KeyValuePair<string, int> x) => x.Key, (KeyValuePair<string, int> x) => x.Value);
+		}
+
+		return dict.OrderByDescending((KeyValuePair<string, int> x) => x.Value).ToDictionary((KeyValuePair<string, int> x) => x.Key, (KeyValuePair<string, int> x) => x.Value).Take(N).ToDictionary((KeyValuePair<string, int> x) => x.Key, (KeyValuePair<string, int> x) => x.Value);
+	}
+
+	/// <summary>
+	/// Builds one line of the top list with colour codes around each entry. amount is raised to at
+	/// least 1. Places beyond the colour list use colour "01", and the result is empty when there
+	/// is no data.
+	/// </summary>
+	public string getTopAsString(DateTime startTime, int amount = 10, string type = "Daily", string key = "Point")
+	{
+		if (amount < 1)
+		{
+			amount = 1;
+		}
+
+		Dictionary<string, int> dictionary = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
+		switch (type)
+		{
+		case "Weekly":
+			dictionary = getWeeklyTop(startTime, key, amount);
+			break;
+		case "Monthly":
+			dictionary = getMonthlyTop(startTime, key, amount);
+			break;
+		case "Yearly":
+			dictionary = getYearlyTop(startTime, key, amount);
+			break;
+		default:
+			dictionary = getDailyTop(startTime, key, amount);
+			break;
+		}
+
+		string result = string.Empty;
+		if (dictionary.Count > 0)
+		{
+			for (int i = 0; i < amount; i++)
+			{
+				if (i >= dictionary.Count)
+				{
+					continue;
+				}
+
+				string color = "01";
+				if (i < colors.Count)
+				{
+					color = colors[i].ToColor();
+				}
+
+				string text2 = $"\u0003{color}#{i + 1}: {dictionary.ElementAt(i).Key} [{dictionary.ElementAt(i).Value}]\u0003";
+				if (result.isNull())
+				{
+					result = text2;
+				}
+				else
+				{
+					result = result + " " + text2;
+				}
+			}
+		}
+
+		return result;
+	}
+
+	/// <summary>
+	/// Sends the top list for the current period in chunks of 10 entries. Each chunk is its own
+	/// channel message, and numbering restarts at #1 in every chunk.
+	/// </summary>
+	public void sendTop(Socket socket, int amount, string type = "Daily", string key = "Point")
+	{
+		if (amount < 1)
+		{
+			amount = 1;
+		}
+
+		Dictionary<string, int> dictionary = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
+		string text = string.Empty;
+		switch (type)
+		{
+		case "Weekly":
+			text = "[Bu Hafta] ";
+			dictionary = getWeeklyTop(DateTime.Now, key);
+			break;
+		case "Monthly":
+			text = "[Bu Ay] ";
+			dictionary = getMonthlyTop(DateTime.Now, key);
+			break;
+		case "Yearly":
+			text = "[Bu Yıl] ";
+			dictionary = getYearlyTop(DateTime.Now, key);
+			break;
+		default:
+			text = "[Bu Gün] ";
+			dictionary = getDailyTop(DateTime.Now, key);
+			break;
+		}
+
+		if (dictionary.Count > 0)
+		{
+			// Runs amount + 1 times so that the chunk count always covers amount entries. Once i *
+			// 10 passes amount, num becomes zero or negative and the chunk stays empty, so nothing
+			// is sent for it.
+			for (int i = 0; i < amount + 1; i++)
+			{
+				string text2 = string.Empty;
+				int num = 10;
+				if (i * 10 + num > amount)
+				{
+					num = amount - i * 10;
+				}
+
+				for (int j = 0; j < num; j++)
+				{
+					int num2 = i * 10 + j;
+					if (num2 >= dictionary.Count)
+					{
+						continue;
+					}
+
+					string text3 = "01";
+					// Colours follow the overall rank num2, not the place within the chunk, so
+					// entries beyond the colour list fall back to "01".
+					if (num2 < colors.Count)
+					{
+						text3 = colors[num2].ToColor();
+					}
+
+					string text4 = $"\u0003{text3}#{j + 1}: {dictionary.ElementAt(num2).Key} [{dictionary.ElementAt(num2).Value}]\u0003";
+					if (string.IsNullOrEmpty(text2))
+					{
+						text2 = text4;
+					}
+					else
+					{
+						text2 = text2 + " " + text4;
+					}
+				}
+
+				if (!string.IsNullOrEmpty(text2))
+				{
+					socket.SendMessage(Socket.ChanType.Game, text + text2);
+				}
+			}
+		}
+	}
+
+	public int getDataMonthly(IRCUser user, string key = "Point")
+	{
+		int year = DateTime.Now.Year;
+		int month = DateTime.Now.Month;
+		int num = 0;
+		string nickLower = user.getNick().ToLower();
+		if (points.ContainsKey(year) && points[year].ContainsKey(month))
+		{
+			// Days 1 through 31 are checked. Days a month lacks are simply not present as keys.
+			for (int i = 1; i <= 31; i++)
+			{
+				if (points[year][month].ContainsKey(i) && points[year][month][i].ContainsKey(nickLower) && points[year][month][i][nickLower].ContainsKey(key))
+				{
+					string value = points[year][month][i][nickLower][key].ToString();
+					num += Convert.ToInt32(value);
+				}
+			}
+		}
+
+		return num;
+	}
+
+	/// <summary>
+	/// Sums the user's field over the current Monday-to-Sunday week. The save parameter is not
+	/// read.
+	/// </summary>
+	public int getDataWeekly(IRCUser user, string key = "Point", bool save = false)
+	{
+		int year = DateTime.Now.Year;
+		int month = DateTime.Now.Month;
+		int day = DateTime.Now.Day;
+		int dayOfWeek = (DateTime.Now.DayOfWeek == DayOfWeek.Sunday) ? 7 : (int)DateTime.Now.DayOfWeek;
+		int num = 7 - dayOfWeek;
+		int num2 = dayOfWeek - 1;
+		List<KeyValuePair<int, KeyValuePair<int, int>>> list = new List<KeyValuePair<int, KeyValuePair<int, int>>>();
+		for (; num2 > 0; num2--)
+		{
+			DateTime dateTime = DateTime.Now.AddDays(num2 * -1);
+			list.Add(new KeyValuePair<int, KeyValuePair<int, int>>(dateTime.Year, new KeyValuePair<int, int>(dateTime.Month, dateTime.Day)));
+		}
+
+		list.Add(new KeyValuePair<int, KeyValuePair<int, int>>(year, new KeyValuePair<int, int>(month, day)));
+		for (; num > 0; num--)
+		{
+			DateTime dateTime2 = DateTime.Now.AddDays(num);
+			list.Add(new KeyValuePair<int, KeyValuePair<int, int>>(dateTime2.Year, new KeyValuePair<int, int>(dateTime2.Month, dateTime2.Day)));
+		}
+
+		string nick = user.getNick().ToLower();
+		int num3 = 0;
+		foreach (KeyValuePair<int, KeyValuePair<int, int>> item in list)
+		{
+			if (points.ContainsKey(item.Key))
+			{
+				KeyValuePair<int, int> value = item.Value;
+				if (points[item.Key].ContainsKey(value.Key) && points[item.Key][value.Key].ContainsKey(value.Value) && points[item.Key][value.Key][value.Value].ContainsKey(nick) && points[item.Key][value.Key][value.Value][nick].ContainsKey(key))
+				{
+					string value2 = points[item.Key][value.Key][value.Value][nick][key].ToString();
+					num3 += Convert.ToInt32(value2);
+				}
+			}
+		}
+
+		return num3;
+	}
+
+	/// <summary>
+	/// Removes one field from the user's entry for today only. Entries from earlier days are kept.
+	/// </summary>
+	public void removeData(IRCUser user, string key)
+	{
+		int year = DateTime.Now.Year;
+		int month = DateTime.Now.Month;
+		int day = DateTime.Now.Day;
+		string nickLower = user.getNick().ToLower();
+		if (points.ContainsKey(year) && points[year].ContainsKey(month) && points[year][month].ContainsKey(day) && points[year][month][day].ContainsKey(nickLower) && points[year][month][day][nickLower].ContainsKey(key))
+		{
+			points[year][month][day][nickLower].Remove(key);
+		}
+	}
+
+	/// <summary>
+	/// Adds value to today's field for the user, or overwrites it when replace is true. A missing
+	/// year, month, day or player level is created holding just this field. Nothing is written to
+	/// disk unless save is true.
+	/// </summary>
+	public void addData(IRCUser user, string key = "Point", int value = 15, bool replace = false, bool save = false)
+	{
+		int year = DateTime.Now.Year;
+		int month = DateTime.Now.Month;
+		int day = DateTime.Now.Day;
+		string nickLower = user.getNick().ToLower();
+		if (points.ContainsKey(year))
+		{
+			if (points[year].ContainsKey(month))
+			{
+				if (points[year][month].ContainsKey(day))
+				{
+					if (points[year][month][day].ContainsKey(nickLower))
+					{
+						if (points[year][month][day][nickLower].ContainsKey(key))
+						{
+							// "__name__" is stored only when the field already exists. A player's
+							// first entry of the day holds just the field, so the name is added on
+							// their second write.
+							if (!points[year][month][day][nickLower].ContainsKey("__name__"))
+							{
+								points[year][month][day][nickLower].Add("__name__", user.getNick());
+							}
+							if (replace)
+							{
+								points[year][month][day][nickLower][key] = value;
+							}
+							else
+							{
+								// After JSON loading, stored values are JsonElement rather than
+								// int, so they are read back through ToString. If the parse fails,
+								// result is 0 and the new value replaces the old one instead of
+								// adding to it.
+								int.TryParse(points[year][month][day][nickLower][key].ToString(), out var result);
+								value += result;
+								points[year][month][day][nickLower][key] = value;
+							}
+						}
+						else
+						{
+							points[year][month][day][nickLower].Add(key, value);
+						}
+					}
+					else
+					{
+						Dictionary<string, object> dictionary = new Dictionary<string, object>();
+						dictionary.Add(key, value);
+						points[year][month][day].Add(nickLower, dictionary);
+					}
+				}
+				else
+				{
+					Dictionary<string, object> dictionary2 = new Dictionary<string, object>();
+					dictionary2.Add(key, value);
+					Dictionary<string, Dictionary<string, object>> dictionary3 = new Dictionary<string, Dictionary<string, object>>();
+					dictionary3.Add(nickLower, dictionary2);
+					points[year][month].Add(day, dictionary3);
+				}
+			}
+			else
+			{
+				Dictionary<string, object> dictionary4 = new Dictionary<string, object>();
+				dictionary4.Add(key, value);
+				Dictionary<string, Dictionary<string, object>> dictionary5 = new Dictionary<string, Dictionary<string, object>>();
+				dictionary5.Add(nickLower, dictionary4);
+				Dictionary<int, Dictionary<string, Dictionary<string, object>>> dictionary6 = new Dictionary<int, Dictionary<string, Dictionary<string, object>>>();
+				dictionary6.Add(day, dictionary5);
+				points[year].Add(month, dictionary6);
+				// Pruning runs only when the first entry of a new month is written within a year
+				// that already exists. The first write of a new year goes through the outer else
+				// and never prunes.
+				clearData();
+			}
+		}
+		else
+		{
+			Dictionary<string, object> dictionary7 = new Dictionary<string, object>();
+			dictionary7.Add(key, value);
+			Dictionary<string, Dictionary<string, object>> dictionary8 = new Dictionary<string, Dictionary<string, object>>();
+			dictionary8.Add(nickLower, dictionary7);
+			Dictionary<int, Dictionary<string, Dictionary<string, object>>> dictionary9 = new Dictionary<int, Dictionary<string, Dictionary<string, object>>>();
+			dictionary9.Add(day, dictionary8);
+			Dictionary<int, Dictionary<int, Dictionary<string, Dictionary<string, object>>>> dictionary10 = new Dictionary<int, Dictionary<int, Dictionary<string, Dictionary<string, object>>>>();
+			dictionary10.Add(month, dictionary9);
+			points.Add(year, dictionary10);
+		}
+
+		if (save)
+		{
+			this.save();
+		}
+	}
+
+	private void clearData(int month = 3)
+	{
+		if (points.Count <= 0)
+		{
+			return;
+		}
+
+		foreach (int key in points.Keys)
+		{
+			foreach (int item in points[key].Keys)
+			{
+				// If the parse fails, result stays DateTime.MinValue, which gives a huge month
+				// gap, so that month is removed.
+				DateTime.TryParseExact($"1-{item}-{key}", "d-M-yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out var result);
+				// Months are counted as whole calendar steps, so with the current month at 7,
+				// month 3 (diff 4) is dropped and month 4 (diff 3) is kept. The month parameter is
+				// not read; the limit is the literal 3.
+				if (DateTime.Now > result && (DateTime.Now.Year - result.Year) * 12 + DateTime.Now.Month - result.Month > 3)
+				{
+					points[key].Remove(item);
+				}
+				// Months left with no days are dropped too, so an emptied year can then be removed
+				// below.
+				if (points[key].ContainsKey(item) && points[key][item].Count <= 0)
+				{
+					points[key].Remove(item);
+				}
+			}
+			if (points[key].Count <= 0)
+			{
+				points.Remove(key);
+			}
+		}
+	}
+}
