@@ -122,9 +122,8 @@ namespace SocketEngine.Manager
         /// </summary> 
         public void LogSocket(Socket socket, string message)
         {
-            // One file per connection, named from the nick under logDir; logDir must end with a
-            // path separator because the parts are joined by plain concatenation.
-            File.AppendAllText(DirectoryManager.logDir + socket.getNick(false) + ".log",
+            // One file per connection, named from the nick, inside logDir.
+            File.AppendAllText(Path.Combine(DirectoryManager.logDir, socket.getNick(false) + ".log"),
                               "[" + DateTime.Now.ToString("dd/MM/yyyy - HH:mm:ss") + "] " + message + Environment.NewLine);
         }
         private void Log(LOGTYPE type, string file, string message)
