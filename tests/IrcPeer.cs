@@ -24,9 +24,15 @@ public sealed class IrcPeer : IDisposable
     /// <summary>
     /// Points config.json in the test output folder at this peer and loads it as the start does.
     /// </summary>
-    public async Task Configure(string extra = "")
+    public Task Configure(string extra = "") => Load(Port, extra);
+
+    /// <summary>
+    /// Writes the test settings with the given server port, then runs searchForBaseDir and
+    /// Config.load as the start does.
+    /// </summary>
+    public static async Task Load(int port = 0, string extra = "")
     {
-        File.WriteAllText(Path.Combine(AppContext.BaseDirectory, "config.json"), ConfigText(Port, extra));
+        File.WriteAllText(Path.Combine(AppContext.BaseDirectory, "config.json"), ConfigText(port, extra));
         await Manager.DirectoryManager.searchForBaseDir();
         Manager.Config.load();
     }

@@ -105,12 +105,9 @@ namespace SocketEngine.Manager
                     {
                         Console.WriteLine("Failed to load config file.");
                         Console.WriteLine("Creating an empty configuration file...");
-                        // After creating the file, dataDir and the other folders stay unset. The
-                        // null checks in EnsureDirectoryExists make the calls below do nothing on
-                        // this run.
+                        // The folders are set after the file is written, as when it is found.
                         await CreateConfigurationFile();
                     }
-                    else
                     {
                         dataDir = Path.Combine(baseDir, "datas");
                         await EnsureDirectoryExists(dataDir);
