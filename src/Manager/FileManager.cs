@@ -72,7 +72,7 @@ namespace SocketEngine.Manager
                 {
                     if (extra.Length != 0)
                     {
-                        if (extra[0].ToString().isNumeric())
+                        if (((string) extra[0].ToString()).isNumeric())
                         {
                             // Line 0 or below is out of range. Line 1 maps to index 0.
                             if (extra[0] <= 0)
@@ -97,7 +97,7 @@ namespace SocketEngine.Manager
                                 if (extra.Length > 1)
                                 {
                                     int i = 0;
-                                    if (extra.Length > 2 && extra[2].ToString().isNumeric())
+                                    if (extra.Length > 2 && ((string) extra[2].ToString()).isNumeric())
                                     {
                                         i = extra[2] - 1;
                                     }
@@ -165,10 +165,10 @@ namespace SocketEngine.Manager
         /// <summary>
         /// Each character of parameters is read as a flag. "c" clears the file. "d" deletes and "i"
         /// inserts. "l", "s", "w" and "r" select a line using the rest of the string as their
-        /// argument. Any other flag, such as "a", just appends text. Because the method is async
-        /// void, callers cannot await it or see its errors.
+        /// argument. Any other flag, such as "a", just appends text. The file is written before
+        /// the method returns.
         /// </summary>
-        public static async void write(string parameters, string file, string text = null)
+        public static void write(string parameters, string file, string text = null)
         {
             List<string> pMode = new() {"s", "w", "l", "r"};
             List<string> oMode = new() {"c"};
@@ -198,10 +198,7 @@ namespace SocketEngine.Manager
                         _lines = new();
                         if (File.Exists(file))
                         {
-                            await Task.Run(() =>
-                            {
-                                File.Delete(file);
-                            });
+                            File.Delete(file);
                         }
                     }
                 }
@@ -303,10 +300,7 @@ namespace SocketEngine.Manager
             // Write failures are swallowed.
             try
             {
-                await Task.Run(() =>
-                {
-                    File.WriteAllLines(file, _lines);
-                });
+                File.WriteAllLines(file, _lines);
             }catch
             {
 

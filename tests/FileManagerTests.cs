@@ -1,0 +1,41 @@
+using SocketEngine.Extensions;
+using Xunit;
+
+namespace SocketEngine.Tests;
+
+public class FileManagerTests
+{
+    private static string NewFile(params string[] lines)
+    {
+        var file = Path.Combine(Directory.CreateTempSubdirectory().FullName, "lines.txt");
+        if (lines.Length > 0) File.WriteAllLines(file, lines);
+        return file;
+    }
+
+    [Fact]
+    public void Read_ByLineNumberPrefixWildcardAndRegex()
+    {
+        var file = NewFile("alpha", "Beta one", "beta two", "gamma 42");
+        Assert.Equal("Beta one", Manager.FileManager.read(file, 2));
+        Assert.Null(Manager.FileManager.read(file, 5));
+        Assert.Null(Manager.FileManager.read(file, 0));
+        Assert.Equal("Beta one", Manager.FileManager.read(file, "s", "be"));
+        Assert.Equal("beta two", Manager.FileManager.read(file, "s", "be", 3));
+        Assert.Equal("beta two", Manager.FileManager.read(file, "w", "b*tw?"));
+        Assert.Equal("gamma 42", Manager.FileManager.read(file, "r", "[0-9]+$"));
+        Assert.Equal(3, Manager.FileManager.readn);
+        Assert.Null(Manager.FileManager.read(file, "r", "^alpha", 2));
+    }
+
+    [Fact]
+    public void Write_LandsBeforeItReturns()
+    {
+        var file = NewFile();
+        for (int i = 0; i < 20; i++)
+        {
+            if (Manager.FileManager.read(file, "w", "1.2.3." + i, 1).isNull())
+                Manager.FileManager.write(file, "1.2.3." + i);
+        }
+        Assert.Equal(20, Manager.FileManager.lines(file));
+    }
+}
