@@ -15,7 +15,7 @@ namespace SocketEngine
         }
         protected override void OnRead(string data)
         {
-            string fileName = $"{DirectoryManager.fileDir}proxies.lst";
+            string fileName = Path.Combine(Manager.DirectoryManager.fileDir, "proxies.lst");
             // A rough first match decides whether to run the stricter dotted-quad scan at all.
             if (Regex.IsMatch(data, "[0-9.]+:[0-9]{2,5}"))
             {
@@ -23,9 +23,9 @@ namespace SocketEngine
                 {
                     // An entry is written only when a lookup for it in the file comes back empty,
                     // which keeps the list free of repeats.
-                    if (FileManager.read(fileName, "w", match.ToString(), 1).isNull())
+                    if (Manager.FileManager.read(fileName, "w", match.ToString(), 1).isNull())
                     {
-                        FileManager.write(fileName, match.ToString());
+                        Manager.FileManager.write(fileName, match.ToString());
                     }
                 }
             }

@@ -1,0 +1,19 @@
+using Xunit;
+
+namespace SocketEngine.Tests;
+
+public class HttpTests
+{
+    [Fact]
+    public async Task GetProxy_AppendsEachAddressOnceToTheFilesFolder()
+    {
+        await IrcPeer.Load();
+        var file = Path.Combine(Manager.DirectoryManager.fileDir, "proxies.lst");
+        File.Delete(file);
+        using var page = new HttpPage(_ => "<td>198.51.100.1:8080</td> 198.51.100.2:3128 198.51.100.1:8080\n203.0.113.5:80, 192.0.2.7:1080 192.0.2.8:65000");
+        new GetProxy(page.Url);
+        for (int i = 0; i < 50 && Manager.FileManager.lines(file) < 5; i++) await Task.Delay(100);
+        await Task.Delay(300);
+        Assert.Equal(new[] { "198.51.100.1:8080", "198.51.100.2:3128", "203.0.113.5:80", "192.0.2.7:1080", "192.0.2.8:65000" }, File.ReadAllLines(file));
+    }
+}
