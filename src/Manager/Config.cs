@@ -221,7 +221,7 @@ namespace SocketEngine.Manager
                     // mergeList builds the missing tail from the inside out. For keys a, b, c with
                     // x = 1, it becomes {c: v}, then {b: {c: v}}. Its last entry is the outermost
                     // new level.
-                    if (x < keys.Length - 1)
+                    if (x < keys.Length - 1 || !fromConfig)
                     {
                         for (int i = keys.Length - 1; i >= x; i--)
                         {
