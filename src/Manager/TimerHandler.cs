@@ -242,8 +242,11 @@ namespace SocketEngine.Manager
                         {
                             logger.LogError("error.txt", "Timer(" + name + ") Error: Failed to execute timer!\n" + e.ToString(), false);
                         }
-                    // Runs with the timer's current token; a paused timer's token is cancelled, so
-                    // End returns without running the action.
+                    // Cancels the pending cycle and runs the action now under a new source, so a
+                    // paused timer runs too and its cycles go on.
+                    timer.Cancel();
+                    timer = new CancellationTokenSource();
+                    timers[name] = timer;
                     End(timer, name, seconds, repetitions, action);
                 }
             }
