@@ -38,4 +38,34 @@ public class FileManagerTests
         }
         Assert.Equal(20, Manager.FileManager.lines(file));
     }
+
+    [Fact]
+    public void Write_AppendsInsertsDeletesAndClearsSelectedLines()
+    {
+        var file = NewFile("alpha", "old news", "world cup");
+        Manager.FileManager.write("il1", file, "inserted");
+        Manager.FileManager.write("isworld", file, "before world");
+        Manager.FileManager.write(file, "last");
+        Assert.Equal(new[] { "alpha", "inserted", "old news", "before world", "world cup", "last" }, File.ReadAllLines(file));
+        Manager.FileManager.write("dsworld", file, null);
+        Manager.FileManager.write("dw*NEWS", file, null);
+        Manager.FileManager.write("dr^in", file, null);
+        Manager.FileManager.write("d", file, null);
+        Assert.Equal(new[] { "alpha", "before world" }, File.ReadAllLines(file));
+        Manager.FileManager.write("c", file, "fresh");
+        Assert.Equal(new[] { "fresh" }, File.ReadAllLines(file));
+    }
+
+    [Fact]
+    public void Ini_RoundTripsWithCaseInsensitiveSections()
+    {
+        var file = NewFile();
+        Manager.FileManager.writeini(file, "Main", "key", "one");
+        Manager.FileManager.writeini(file, "MAIN", "other", "two");
+        Manager.FileManager.writeini(file, "main", "key", "three");
+        Assert.Equal("three", Manager.FileManager.readini(file, "mAiN", "key"));
+        Assert.Equal("two", Manager.FileManager.readini(file, "Main", "other"));
+        Assert.Null(Manager.FileManager.readini(file, "Main", "missing"));
+        Assert.Equal(new[] { "[Main]", "key=three", "other=two" }, File.ReadAllLines(file));
+    }
 }

@@ -280,6 +280,8 @@ namespace SocketEngine.Manager
                             }
                         }
                     }
+                    // The rest of the string was the selector's argument, not more flags.
+                    break;
                 }
             }
 
