@@ -16,4 +16,27 @@ public class HttpTests
         await Task.Delay(300);
         Assert.Equal(new[] { "198.51.100.1:8080", "198.51.100.2:3128", "203.0.113.5:80", "192.0.2.7:1080", "192.0.2.8:65000" }, File.ReadAllLines(file));
     }
+
+    private class Form : PostSocket
+    {
+        public readonly TaskCompletionSource<string> Read = new();
+
+        public Form(string url) : base(url)
+        {
+        }
+
+        protected override void OnRead(string data) => Read.TrySetResult(data);
+    }
+
+    [Fact]
+    public async Task PostSocket_PostsThePushedPairsThenReadsThePage()
+    {
+        using var page = new HttpPage(path => path == "/after" ? "welcome back" : "ok");
+        var form = new Form(page.Url);
+        form.Push(new("name", "Ali Veli"));
+        form.Push(new("score", "5"));
+        form.Post("login", "after");
+        Assert.Equal("welcome back", await form.Read.Task.WaitAsync(TimeSpan.FromSeconds(5)));
+        Assert.Equal(new[] { "POST /login name=Ali+Veli&score=5", "GET /after" }, page.Requests);
+    }
 }
