@@ -68,17 +68,16 @@ namespace SocketEngine
                     {
                         if (extra[0].ToString().isNumeric())
                         {
-                            // Casting with (int) requires the argument to be a boxed int; a
-                            // numeric string passes isNumeric and then fails here.
-                            if ((int)extra[0] <= 0)
+                            // Convert takes a boxed int or a numeric string alike.
+                            if (Convert.ToInt32(extra[0]) <= 0)
                             {
                                 readn = null;
                                 return null;
                             }
 
-                            if ((int)extra[0] <= str.Length)
+                            if (Convert.ToInt32(extra[0]) <= str.Length)
                             {
-                                readn = (int)extra[0];
+                                readn = Convert.ToInt32(extra[0]);
                                 return str[(int)readn - 1];
                             }
                             readn = null;
@@ -91,7 +90,7 @@ namespace SocketEngine
                                 int startPoint = 0;
                                 if (extra.Length > 2 && extra[2].ToString().isNumeric())
                                 {
-                                    startPoint = (int)extra[2] - 1;
+                                    startPoint = Math.Max((int)extra[2] - 1, 0);
                                 }
 
                                 string parameters = extra[0].ToString();

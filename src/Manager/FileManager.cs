@@ -74,16 +74,17 @@ namespace SocketEngine.Manager
                     {
                         if (((string) extra[0].ToString()).isNumeric())
                         {
-                            // Line 0 or below is out of range. Line 1 maps to index 0.
-                            if (extra[0] <= 0)
+                            // Line 0 or below is out of range. Line 1 maps to index 0. Convert
+                            // takes an int or a numeric string alike.
+                            if (Convert.ToInt32(extra[0]) <= 0)
                             {
                                 readn = null;
                                 return null;
                             }
 
-                            if (extra[0] <= lines.Length)
+                            if (Convert.ToInt32(extra[0]) <= lines.Length)
                             {
-                                readn = extra[0] - 1;
+                                readn = Convert.ToInt32(extra[0]) - 1;
                                 return lines[(int) readn];
                             }
 
@@ -99,7 +100,7 @@ namespace SocketEngine.Manager
                                     int i = 0;
                                     if (extra.Length > 2 && ((string) extra[2].ToString()).isNumeric())
                                     {
-                                        i = extra[2] - 1;
+                                        i = Math.Max(extra[2] - 1, 0);
                                     }
 
                                     string r = extra[0].ToString();
