@@ -148,13 +148,13 @@ namespace SocketEngine
         }
 
         /// <summary>
-        /// async void: callers cannot await this or see its exceptions, so two writes to the same
-        /// file in a row may overlap. Letters in parameters are handled in order. "c" clears. "d"
+        /// The file is written before the method returns, and a failed read or write throws.
+        /// Letters in parameters are handled in order. "c" clears. "d"
         /// or "i" delete or insert at the selected line, which defaults to the last line. "l", "s",
         /// "w" and "r" select a line by number, prefix, wildcard or regex, and take the rest of the
         /// string as their argument.
         /// </summary>
-        public static async void write(string parameters, string file, string? text = null)
+        public static void write(string parameters, string file, string? text = null)
         {
             List<string> pMode = new()
             {
@@ -182,7 +182,7 @@ namespace SocketEngine
                 {
                     _lines = File.ReadAllLines(file).ToList();
                 }
-                catch { }
+                catch { throw; }
             }
 
             bool delete = false;
@@ -200,10 +200,7 @@ namespace SocketEngine
                         _lines = new();
                         if (File.Exists(file))
                         {
-                            await Task.Run(() =>
-                            {
-                                File.Delete(file);
-                            });
+                            File.Delete(file);
                         }
                     }
                 }
@@ -224,6 +221,8 @@ namespace SocketEngine
                 }
                 else if (pMode.Contains(pm))
                 {
+                    // A selector that finds no line leaves nothing selected.
+                    _selectedLine = -1;
                     if (pm.Equals("l"))
                     {
                         // Always true, so the rest of the string after the letter is the argument,
@@ -233,9 +232,8 @@ namespace SocketEngine
                             string next = parameters.Substring(i + 1);
                             if (next.isNumeric())
                             {
-                                // An "l" number is used as a 0-based index with no bounds check.
-                                // If it is past the end, RemoveAt or Insert throws inside this
-                                // async void method.
+                                // An "l" number is used as a 0-based index; past the end, d
+                                // deletes nothing and i appends.
                                 int.TryParse(next, out _selectedLine);
                             }
                         }
@@ -287,14 +285,16 @@ namespace SocketEngine
                             }
                         }
                     }
+                    // The rest of the string was the selector's argument, not more flags.
+                    break;
                 }
             }
 
-            if (delete && _selectedLine >= 0)
+            if (delete && _selectedLine >= 0 && _selectedLine < _lines.Count)
             {
                 _lines.RemoveAt(_selectedLine);
             }
-            else if (insert && _selectedLine >= 0 && text != null)
+            else if (insert && _selectedLine >= 0 && _selectedLine < _lines.Count && text != null)
             {
                 // Insert puts the text before the selected line, so the default selection places
                 // it just above the current last line.
@@ -307,12 +307,9 @@ namespace SocketEngine
 
             try
             {
-                await Task.Run(() =>
-                {
-                    File.WriteAllLines(file, _lines);
-                });
+                File.WriteAllLines(file, _lines);
             }
-            catch { }
+            catch { throw; }
         }
 
         public static void write(string file, string text)

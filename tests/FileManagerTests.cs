@@ -37,6 +37,10 @@ public class FileManagerTests
                 Manager.FileManager.write(file, "1.2.3." + i);
         }
         Assert.Equal(20, Manager.FileManager.lines(file));
+        file = NewFile();
+        for (int i = 0; i < 20; i++)
+            SocketEngine.FileManager.write(file, "line " + i);
+        Assert.Equal(20, SocketEngine.FileManager.lines(file));
     }
 
     [Fact]
@@ -51,7 +55,13 @@ public class FileManagerTests
         Manager.FileManager.write("dw*NEWS", file, null);
         Manager.FileManager.write("dr^in", file, null);
         Manager.FileManager.write("d", file, null);
+        Manager.FileManager.write("dsnowhere", file, null);
+        Manager.FileManager.write("dl5", file, null);
         Assert.Equal(new[] { "alpha", "before world" }, File.ReadAllLines(file));
+        SocketEngine.FileManager.write("isbefore", file, "first");
+        SocketEngine.FileManager.write("dsnowhere", file, null);
+        SocketEngine.FileManager.write("dl5", file, null);
+        Assert.Equal(new[] { "alpha", "first", "before world" }, File.ReadAllLines(file));
         Manager.FileManager.write("c", file, "fresh");
         Assert.Equal(new[] { "fresh" }, File.ReadAllLines(file));
     }

@@ -167,7 +167,7 @@ namespace SocketEngine.Manager
         /// Each character of parameters is read as a flag. "c" clears the file. "d" deletes and "i"
         /// inserts. "l", "s", "w" and "r" select a line using the rest of the string as their
         /// argument. Any other flag, such as "a", just appends text. The file is written before
-        /// the method returns.
+        /// the method returns, and a failed read or write throws.
         /// </summary>
         public static void write(string parameters, string file, string text = null)
         {
@@ -183,7 +183,8 @@ namespace SocketEngine.Manager
                 }
                 catch
                 {
-                    // ignored
+                    // Writing on would replace the unread lines.
+                    throw;
                 }
             }
 
@@ -222,6 +223,8 @@ namespace SocketEngine.Manager
                 }
                 else if (pMode.Contains(t))
                 {
+                    // A selector that finds no line leaves nothing selected.
+                    _selectedLine = -1;
                     if (t.Equals("l"))
                     {
                         if (parameters.Length >= i + 1)
@@ -286,13 +289,13 @@ namespace SocketEngine.Manager
                 }
             }
 
-            // A selected index at or beyond the line count throws here. An empty file leaves the
-            // index at -1, so the text is appended instead.
-            if (delete && _selectedLine >= 0)
+            // With no line selected, or one at or beyond the line count, d deletes nothing and i
+            // appends the text.
+            if (delete && _selectedLine >= 0 && _selectedLine < _lines.Count)
             {
                 _lines.RemoveAt(_selectedLine);
             }
-            else if(insert && _selectedLine >= 0 && text != null)
+            else if(insert && _selectedLine >= 0 && _selectedLine < _lines.Count && text != null)
             {
                 _lines.Insert(_selectedLine, text);
             }
@@ -300,13 +303,12 @@ namespace SocketEngine.Manager
             {
                 _lines.Add(text);
             }
-            // Write failures are swallowed.
             try
             {
                 File.WriteAllLines(file, _lines);
             }catch
             {
-
+                throw;
             }
         }
 
