@@ -359,12 +359,6 @@ namespace SocketEngine
             }
 
 
-            if (File.Exists(file))
-            {
-                // The file is deleted before writing, so a failed write leaves no file at all.
-                // Comments and blank lines are not written back.
-                File.Delete(file);
-            }
             List<string> _lines = new();
             foreach (var entries in data)
             {
@@ -375,11 +369,18 @@ namespace SocketEngine
                 }
             }
 
+            // The new text is written beside the file first, so a failed write throws and leaves
+            // the old file in place. Comments and blank lines are not written back.
             try
             {
-                File.WriteAllLines(file, _lines);
+                File.WriteAllLines(file + ".tmp", _lines);
             }
-            catch { }
+            catch { File.Delete(file + ".tmp"); throw; }
+            if (File.Exists(file))
+            {
+                File.Delete(file);
+            }
+            File.Move(file + ".tmp", file);
         }
 
         static Dictionary<string, Dictionary<string, string>> parseini(string file)
@@ -392,7 +393,7 @@ namespace SocketEngine
                 {
                     str = File.ReadAllLines(file);
                 }
-                catch { }
+                catch { throw; }
 
                 Dictionary<string, Dictionary<string, string>> dictionarys = new Dictionary<string, Dictionary<string, string>>(StringComparer.OrdinalIgnoreCase);
                 string current = null;
@@ -403,9 +404,9 @@ namespace SocketEngine
                     if (!line.StartsWith(";"))
                     {
                         var section = Regex.Match(line, @"^\[(.+)\](.*;.*|)$");
-                        // The greedy (.+) captures make the key run to the last "=" and keep any
-                        // trailing "; comment" in the value. Empty values do not match.
-                        var keyValue = Regex.Match(line, @"^(.+)=(.+)(.*;.*|)$");
+                        // The key runs to the first "=", the value may be empty, and a trailing
+                        // "; comment" is left out of it.
+                        var keyValue = Regex.Match(line, @"^([^=]+)=([^;]*?)(\s*;.*|)$");
 
                         if (section.Success)
                         {

@@ -77,5 +77,28 @@ public class FileManagerTests
         Assert.Equal("two", Manager.FileManager.readini(file, "Main", "other"));
         Assert.Null(Manager.FileManager.readini(file, "Main", "missing"));
         Assert.Equal(new[] { "[Main]", "key=three", "other=two" }, File.ReadAllLines(file));
+        Manager.FileManager.writeini(file, "Main", "url", "a=b");
+        SocketEngine.FileManager.writeini(file, "Main", "empty", "");
+        File.AppendAllLines(file, new[] { "note=kept ; why" });
+        foreach (var read in new Func<string, string, string, string>[] { Manager.FileManager.readini, SocketEngine.FileManager.readini })
+        {
+            Assert.Equal("a=b", read(file, "Main", "url"));
+            Assert.Equal("", read(file, "Main", "empty"));
+            Assert.Equal("kept", read(file, "Main", "note"));
+        }
+    }
+
+    [Fact]
+    public void Writes_ToAFileThatCannotBeReadThrowAndKeepIt()
+    {
+        var file = NewFile("[Main]", "key=one");
+        using (new FileStream(file, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+        {
+            Assert.Throws<IOException>(() => Manager.FileManager.write(file, "new"));
+            Assert.Throws<IOException>(() => SocketEngine.FileManager.write(file, "new"));
+            Assert.Throws<IOException>(() => Manager.FileManager.writeini(file, "Main", "other", "two"));
+            Assert.Throws<IOException>(() => SocketEngine.FileManager.writeini(file, "Main", "other", "two"));
+        }
+        Assert.Equal(new[] { "[Main]", "key=one" }, File.ReadAllLines(file));
     }
 }

@@ -343,7 +343,8 @@ namespace SocketEngine.Manager
 
         /// <summary>
         /// Rewrites the whole file from the parsed data. Comments, blank lines and lines outside a
-        /// section are lost.
+        /// section are lost. The new text is written beside the file first, so a failed write
+        /// throws and leaves the old file in place.
         /// </summary>
         public static void writeini(string file, string section, string item, string value)
         {
@@ -366,11 +367,6 @@ namespace SocketEngine.Manager
                 extra.Add(section, new() { { item, value } });
             }
 
-            if (File.Exists(file))
-            {
-                File.Delete(file);
-            }
-
             List<string> lines = new();
             foreach (var outer in extra)
             {
@@ -383,11 +379,19 @@ namespace SocketEngine.Manager
 
             try
             {
-                File.WriteAllLines(file, lines);
+                File.WriteAllLines(file + ".tmp", lines);
             }
             catch
             {
+                File.Delete(file + ".tmp");
+                throw;
             }
+
+            if (File.Exists(file))
+            {
+                File.Delete(file);
+            }
+            File.Move(file + ".tmp", file);
         }
 
         /// <summary>
@@ -405,7 +409,8 @@ namespace SocketEngine.Manager
                 }
                 catch
                 {
-                    // ignored
+                    // An empty result would let writeini replace the unread settings.
+                    throw;
                 }
 
                 Dictionary<string, Dictionary<string, string>> _result =
@@ -417,10 +422,9 @@ namespace SocketEngine.Manager
                     {
                         // A header may carry a trailing ';' comment after the closing bracket.
                         Match section = Regex.Match(line, @"^\[(.+)\](.*;.*|)$");
-                        // The greedy key group splits at the last '=' that still leaves a value.
-                        // For example, "a=b=c" gives key "a=b" and value "c". An empty value does
-                        // not match.
-                        Match variable = Regex.Match(line, @"^(.+)=(.+)(.*;.*|)$");
+                        // The key runs to the first '=', so "a=b=c" gives key "a" and value "b=c".
+                        // The value may be empty, and a trailing ';' comment is left out of it.
+                        Match variable = Regex.Match(line, @"^([^=]+)=([^;]*?)(\s*;.*|)$");
                         if (section.Success)
                         {
                             thisSegment = section.Groups[1].Value;
