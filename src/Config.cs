@@ -50,8 +50,7 @@ namespace SocketEngine
 
         /// <summary>
         /// Reports whether the key path exists under the category; with no keys, the category alone
-        /// is enough. The walk stops early when it reaches a non-object value, so leftover keys
-        /// below a leaf still count as present.
+        /// is enough. A key below a non-object value is missing.
         /// </summary>
         public static bool has(string category, params string[] keys)
         {
@@ -74,9 +73,9 @@ namespace SocketEngine
                     {
                         object _object = _config[category];
                         bool exists = true;
-                        for (int i = 0; isDictionary(_object) && i < keys.Length; i++)
+                        for (int i = 0; i < keys.Length; i++)
                         {
-                            Dictionary<string, object> obj = JsonSerializer.Deserialize<Dictionary<string, object>>(_object.ToString());
+                            Dictionary<string, object> obj = isDictionary(_object) ? JsonSerializer.Deserialize<Dictionary<string, object>>(_object.ToString()) : new();
                             if (!obj.ContainsKey(keys[i]))
                             {
                                 exists = false;
@@ -175,7 +174,9 @@ namespace SocketEngine
             if (!isLoaded())
             {
                 load();
-                if (!isLoaded())
+                // A missing file or an empty object takes the first entry; unreadable settings
+                // are not overwritten.
+                if (!isLoaded() && File.Exists(_file) && !isDictionary(File.ReadAllText(_file)))
                 {
                     return;
                 }
@@ -203,7 +204,8 @@ namespace SocketEngine
                         // single-entry {key: subtree} dictionaries for the rebuild below.
                         comparedKeys.Add(new Dictionary<string, object> { { category, _config[category] } });
 
-                        while (_object.ContainsKey(keys[lOPkey].ToString()))
+                        // A scalar on the path is not descended into; the new chain replaces it.
+                        while (_object.ContainsKey(keys[lOPkey].ToString()) && isDictionary(_object[keys[lOPkey].ToString()]))
                         {
                             // The final key is never descended into, because it is the one being
                             // overwritten.

@@ -7,6 +7,15 @@ public class ConfigTests
     [Fact]
     public async Task Set_OneKeyUnderANewCategoryIsSaved()
     {
+        var file = Path.Combine(AppContext.BaseDirectory, "config.json");
+        File.WriteAllText(file, "{}");
+        Manager.Config.load();
+        Manager.Config.set("NewCat", "k", 5);
+        Assert.Contains("\"k\": 5", File.ReadAllText(file));
+        File.WriteAllText(file, "{}");
+        SocketEngine.DirectoryManager.baseDir = AppContext.BaseDirectory;
+        SocketEngine.Config.set("NewCat", "k", 5);
+        Assert.Contains("\"k\": 5", File.ReadAllText(file));
         await IrcPeer.Load();
         Manager.Config.set("NewCat", "k", 5);
         Manager.Config.load();

@@ -78,13 +78,12 @@ namespace SocketEngine.Manager
                     {
                         dynamic temp = _config[category];
                         bool hasData = true;
-                        // The walk also ends when a level is no longer an object. Any keys left
-                        // over at that point are not checked, and the result stays true.
-                        for (int i = 0; isDictionary(temp) && i < keys.Length; i++)
+                        // A key below a level that is not an object is missing.
+                        for (int i = 0; i < keys.Length; i++)
                         {
                             // Each level is parsed again from its JSON text, so a lookup costs one
                             // parse per key.
-                            Dictionary<string, dynamic> data = JsonSerializer.Deserialize<Dictionary<string, dynamic>>(temp.ToString());
+                            Dictionary<string, dynamic> data = isDictionary(temp) ? JsonSerializer.Deserialize<Dictionary<string, dynamic>>(temp.ToString()) : new Dictionary<string, dynamic>();
                             if (!data.ContainsKey(keys[i]))
                             {
                                 hasData = false;
@@ -178,7 +177,9 @@ namespace SocketEngine.Manager
             if (!isLoaded())
             {
                 load();
-                if (!isLoaded())
+                // A missing file or an empty object takes the first entry; unreadable settings
+                // are not overwritten.
+                if (!isLoaded() && File.Exists(_file) && !isDictionary(File.ReadAllText(_file)))
                 {
                     return;
                 }
@@ -203,9 +204,9 @@ namespace SocketEngine.Manager
                         // dataList records the existing chain from the category downward. Each
                         // entry is a single-pair dictionary of name to current content.
                         dataList.Add(new Dictionary<string, dynamic>() { { category, _config[category] } });
-                        // Stops at the first key that is missing, or at the last key, which is
-                        // always overwritten rather than descended into.
-                        while (conf.ContainsKey(keys[x].ToString()))
+                        // Stops at the first key that is missing or not an object, or at the last
+                        // key, which is always overwritten rather than descended into.
+                        while (conf.ContainsKey(keys[x].ToString()) && isDictionary(conf[keys[x].ToString()]))
                         {
                             if (x == keys.Length - 1)
                             {
