@@ -25,6 +25,9 @@ public class GameManagerTests
         Assert.Equal("\u000312#1: alice [12]\u0003", loaded.getTopAsString(DateTime.Now, 1));
         loaded.removeData(alice, "Point");
         Assert.Equal(0, loaded.getData(alice));
+        File.WriteAllText(file, "{\"2026\":{");
+        Assert.ThrowsAny<System.Text.Json.JsonException>(() => new GameManager(file));
+        Assert.Equal("{\"2026\":{", File.ReadAllText(file));
     }
 
     [Fact]

@@ -30,12 +30,12 @@ public class GameManager
 		{
 			try
 			{
-				// Any read or parse failure leaves the store empty after the Clear above. The next
-				// save then overwrites the file with only what was added since.
 				points = JsonSerializer.Deserialize<Dictionary<int, Dictionary<int, Dictionary<int, Dictionary<string, Dictionary<string, object>>>>>>(File.ReadAllText(_file));
 			}
 			catch
 			{
+				// A read or parse failure throws, so an empty store is not saved over the file.
+				throw;
 			}
 		}
 	}
