@@ -44,7 +44,7 @@ namespace SocketEngine.Manager
             // exist.
             File.AppendAllText(file,
                  "---------------------------------" + Environment.NewLine +
-                "ERROR: [" + DateTime.Now.ToString("dd/MM/yyyy - HH:mm:ss") + "] " + message + Environment.NewLine +
+                "ERROR: " + (_useTimeStamp ? "[" + DateTime.Now.ToString("dd/MM/yyyy - HH:mm:ss") + "] " : "") + message + Environment.NewLine +
                 "---------------------------------" + Environment.NewLine);
             // Runs only after the append succeeds; a failed write throws before anything is shown.
             ShowError(message, debugOnly);
@@ -73,7 +73,7 @@ namespace SocketEngine.Manager
             // Appends to the file whatever debugOnly is; only the console echo depends on it.
             File.AppendAllText(file,
                 "---------------------------------" + Environment.NewLine +
-                "WARNING: [" + DateTime.Now.ToString("dd/MM/yyyy - HH:mm:ss") + "] " + message + Environment.NewLine +
+                "WARNING: " + (_useTimeStamp ? "[" + DateTime.Now.ToString("dd/MM/yyyy - HH:mm:ss") + "] " : "") + message + Environment.NewLine +
                 "---------------------------------" + Environment.NewLine);
             ShowWarning(message, debugOnly);
         }
@@ -99,7 +99,7 @@ namespace SocketEngine.Manager
             // Appends to the file whatever debugOnly is; only the console echo depends on it.
             File.AppendAllText(file,
                 "---------------------------------" + Environment.NewLine +
-                "INFO: [" + DateTime.Now.ToString("dd/MM/yyyy - HH:mm:ss") + "] " + message + Environment.NewLine +
+                "INFO: " + (_useTimeStamp ? "[" + DateTime.Now.ToString("dd/MM/yyyy - HH:mm:ss") + "] " : "") + message + Environment.NewLine +
                 "---------------------------------" + Environment.NewLine);
             ShowInfo(message, debugOnly);
         }
@@ -124,7 +124,7 @@ namespace SocketEngine.Manager
         {
             // One file per connection, named from the nick, inside logDir.
             File.AppendAllText(Path.Combine(DirectoryManager.logDir, socket.getNick(false) + ".log"),
-                              "[" + DateTime.Now.ToString("dd/MM/yyyy - HH:mm:ss") + "] " + message + Environment.NewLine);
+                              (_useTimeStamp ? "[" + DateTime.Now.ToString("dd/MM/yyyy - HH:mm:ss") + "] " : "") + message + Environment.NewLine);
         }
         private void Log(LOGTYPE type, string file, string message)
         {
