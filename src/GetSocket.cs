@@ -49,16 +49,24 @@ namespace SocketEngine
         }
         /// <summary>
         /// Fire-and-forget: the constructor returns before the body arrives, and the client is
-        /// disposed after a single read.
+        /// disposed after a single read. A failed fetch or read is shown as an error, and the
+        /// client is closed all the same.
         /// </summary>
         public async void Get()
         {
-            var response = await _client.GetByteArrayAsync(_client.BaseAddress);
-            // The bytes are always decoded as UTF-8, whatever charset the server declares.
-            string result = Encoding.UTF8.GetString(response);
-            if (response != null)
+            try
             {
-                OnRead(result);
+                var response = await _client.GetByteArrayAsync(_client.BaseAddress);
+                // The bytes are always decoded as UTF-8, whatever charset the server declares.
+                string result = Encoding.UTF8.GetString(response);
+                if (response != null)
+                {
+                    OnRead(result);
+                }
+            }
+            catch (Exception e)
+            {
+                new Logger().ShowError("GetSocket(" + _name + ") Error: " + e.Message, false);
             }
             _client.Dispose();
             OnClosed();

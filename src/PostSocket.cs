@@ -50,13 +50,24 @@ namespace SocketEngine
         }
         /// <summary>
         /// A GET follows only when the post succeeds and getPage is set. Otherwise the client is
-        /// disposed here, so the object cannot send again afterwards.
+        /// disposed here, so the object cannot send again afterwards. A failed post closes it too,
+        /// then throws.
         /// </summary>
         public void Post(string page, string getPage = null)
         {
             var kv = new FormUrlEncodedContent(_postData);
-            // .Result blocks the caller until the response arrives.
-            var response = _client.PostAsync(page, kv).Result;
+            HttpResponseMessage response;
+            try
+            {
+                // .Result blocks the caller until the response arrives.
+                response = _client.PostAsync(page, kv).Result;
+            }
+            catch
+            {
+                _client.Dispose();
+                OnClosed();
+                throw;
+            }
             if (response.IsSuccessStatusCode)
             {
                 if (getPage != null)
@@ -69,15 +80,22 @@ namespace SocketEngine
             OnClosed();
         }
         /// <summary>
-        /// async void: exceptions are not returned to the caller. Dispose and OnClosed run only
-        /// after the read completes.
+        /// async void: a failed read is shown as an error, not returned to the caller. Dispose and
+        /// OnClosed run after the read completes or fails.
         /// </summary>
         public async void Get(string page)
         {
-            var response = await _client.GetStringAsync(_client.BaseAddress?.ToString() + page);
-            if (response != null)
+            try
             {
-                OnRead(response);
+                var response = await _client.GetStringAsync(_client.BaseAddress?.ToString() + page);
+                if (response != null)
+                {
+                    OnRead(response);
+                }
+            }
+            catch (Exception e)
+            {
+                new Logger().ShowError("PostSocket(" + _name + ") Error: " + e.Message, false);
             }
             _client.Dispose();
             OnClosed();

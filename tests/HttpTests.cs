@@ -17,15 +17,43 @@ public class HttpTests
         Assert.Equal(new[] { "198.51.100.1:8080", "198.51.100.2:3128", "203.0.113.5:80", "192.0.2.7:1080", "192.0.2.8:65000" }, File.ReadAllLines(file));
     }
 
+    private class Fetch : GetSocket
+    {
+        public readonly TaskCompletionSource Closed = new();
+
+        public Fetch(string url) : base(url)
+        {
+        }
+
+        protected override void OnClosed() => Closed.TrySetResult();
+    }
+
     private class Form : PostSocket
     {
         public readonly TaskCompletionSource<string> Read = new();
+        public readonly TaskCompletionSource Closed = new();
 
         public Form(string url) : base(url)
         {
         }
 
         protected override void OnRead(string data) => Read.TrySetResult(data);
+
+        protected override void OnClosed() => Closed.TrySetResult();
+    }
+
+    [Fact]
+    public async Task FailedFetches_CloseWithoutEndingTheProgram()
+    {
+        string url;
+        using (var page = new HttpPage(_ => ""))
+            url = page.Url;
+        var fetch = new Fetch(url);
+        var form = new Form(url);
+        form.Get("after");
+        await fetch.Closed.Task.WaitAsync(TimeSpan.FromSeconds(5));
+        await form.Closed.Task.WaitAsync(TimeSpan.FromSeconds(5));
+        Assert.False(form.Read.Task.IsCompleted);
     }
 
     [Fact]
