@@ -44,5 +44,10 @@ public class TimerHandlerTests
         Assert.Equal(1, paused);
         Assert.Equal(1, stopped);
         Assert.False(timers.Exists());
+        var disposed = new Manager.TimerHandler();
+        disposed.Create("after", 1, 1, () => Interlocked.Increment(ref stopped));
+        disposed.Dispose();
+        await Task.Delay(1500);
+        Assert.Equal(1, stopped);
     }
 }

@@ -320,8 +320,8 @@ namespace SocketEngine.Manager
             {
                 if (disposing)
                 {
-                    // Clears the maps without cancelling the sources; pending delays still run and
-                    // reach End.
+                    // Stops every timer first, so no pending delay runs its action after disposal.
+                    Clear();
                     timers.Clear();
                     data.Clear();
                     logger.Dispose();
