@@ -185,16 +185,12 @@ namespace SocketEngine
         }
 
         /// <summary>
-        /// The hash mixes all four fields, so users that are equal by nick can get different hashes
-        /// and may not be found as the same key in a hash-based collection. Any field that is null
-        /// makes this call throw.
+        /// Hashes the nick alone, as Equals compares it alone, so users equal by nick are the same
+        /// key in a hash-based collection. A null nick makes this call throw.
         /// </summary>
         public override int GetHashCode()
         {
             int hashCode = _nick.GetHashCode();
-            hashCode = (hashCode * 397) ^ _ident.GetHashCode();
-            hashCode = (hashCode * 397) ^ _ip.GetHashCode();
-            hashCode = (hashCode * 397) ^ _fullname.GetHashCode();
             return hashCode;
         }
     }

@@ -25,5 +25,6 @@ public class ProtocolTests
         Assert.Equal("Ali!ident@host.example", user.getMask());
         Assert.Equal("Ali!ident@host.example:Ali Veli", user.getMask(true));
         Assert.Equal("Bob!*@*", new IRCUser("Bob").getMask());
+        Assert.Contains(new IRCUser("Ali"), new HashSet<IRCUser> { user });
     }
 }
