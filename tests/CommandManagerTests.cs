@@ -29,6 +29,7 @@ public class CommandManagerTests
         Assert.Equal(new[] { "a1", "a2" }, cmd.GetChildren("main"));
         cmd.ToCooldown("a2");
         Assert.False(cmd.isUsable("main"));
+        Assert.False(cmd.isUsable("a1"));
         cmd.Remove("main");
         Assert.False(cmd.isValid("main"));
         Assert.False(cmd.isValid("a1"));

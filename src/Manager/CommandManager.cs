@@ -135,8 +135,7 @@ public class CommandManager
 	}
 
 	/// <summary>
-	/// Checks readiness on the exact name but validity through aliases, so an alias passes on
-	/// validity alone.
+	/// Checks readiness and validity through aliases, so an alias waits for its main command.
 	/// </summary>
 	public bool isUsable(string command)
 	{
@@ -154,10 +153,11 @@ public class CommandManager
 
 	/// <summary>
 	/// Returns seconds left, rounded, and never below 0. For example, delay 30 used 12.4 s ago
-	/// gives 18. Child names are not resolved here, so an alias always returns 0.
+	/// gives 18. An alias returns its main command's time.
 	/// </summary>
 	public int left(string command)
 	{
+		command = GetMainCommand(command);
 		double num = 0.0;
 		DateTime dateTime = DateTime.Now.AddDays(-1.0);
 		if (_commandDatabase.ContainsKey(command))
