@@ -20,8 +20,10 @@ namespace SocketEngine.Manager
             {
                 var startInfo = new ProcessStartInfo
                 {
-                    FileName = "nohup",
-                    Arguments = "./" + processName + " no-restart > /dev/null 2>&1 &",
+                    // A shell runs the redirection and the background operator; the program path
+                    // goes in as its own argument.
+                    FileName = "sh",
+                    ArgumentList = { "-c", "nohup \"$0\" no-restart > /dev/null 2>&1 &", "./" + processName },
                     UseShellExecute = false,
                     RedirectStandardOutput = false,
                     RedirectStandardError = false,
