@@ -44,7 +44,7 @@ namespace SocketEngine.Manager
             // exist.
             File.AppendAllText(file,
                  "---------------------------------" + Environment.NewLine +
-                "ERROR: " + (_useTimeStamp ? "[" + DateTime.Now.ToString("dd/MM/yyyy - HH:mm:ss") + "] " : "") + message + Environment.NewLine +
+                "ERROR: " + TimeStamp() + message + Environment.NewLine +
                 "---------------------------------" + Environment.NewLine);
             // Runs only after the append succeeds; a failed write throws before anything is shown.
             ShowError(message, debugOnly);
@@ -73,7 +73,7 @@ namespace SocketEngine.Manager
             // Appends to the file whatever debugOnly is; only the console echo depends on it.
             File.AppendAllText(file,
                 "---------------------------------" + Environment.NewLine +
-                "WARNING: " + (_useTimeStamp ? "[" + DateTime.Now.ToString("dd/MM/yyyy - HH:mm:ss") + "] " : "") + message + Environment.NewLine +
+                "WARNING: " + TimeStamp() + message + Environment.NewLine +
                 "---------------------------------" + Environment.NewLine);
             ShowWarning(message, debugOnly);
         }
@@ -99,7 +99,7 @@ namespace SocketEngine.Manager
             // Appends to the file whatever debugOnly is; only the console echo depends on it.
             File.AppendAllText(file,
                 "---------------------------------" + Environment.NewLine +
-                "INFO: " + (_useTimeStamp ? "[" + DateTime.Now.ToString("dd/MM/yyyy - HH:mm:ss") + "] " : "") + message + Environment.NewLine +
+                "INFO: " + TimeStamp() + message + Environment.NewLine +
                 "---------------------------------" + Environment.NewLine);
             ShowInfo(message, debugOnly);
         }
@@ -124,7 +124,14 @@ namespace SocketEngine.Manager
         {
             // One file per connection, named from the nick, inside logDir.
             File.AppendAllText(Path.Combine(DirectoryManager.logDir, socket.getNick(false) + ".log"),
-                              (_useTimeStamp ? "[" + DateTime.Now.ToString("dd/MM/yyyy - HH:mm:ss") + "] " : "") + message + Environment.NewLine);
+                              TimeStamp() + message + Environment.NewLine);
+        }
+        /// <summary>
+        /// "[dd/MM/yyyy - HH:mm:ss] " before an entry, or nothing when timestamps are off.
+        /// </summary>
+        private string TimeStamp()
+        {
+            return _useTimeStamp ? "[" + DateTime.Now.ToString("dd/MM/yyyy - HH:mm:ss") + "] " : "";
         }
         private void Log(LOGTYPE type, string file, string message)
         {
