@@ -59,8 +59,7 @@ public class GameManager
 		string nickLower = user.getNick().ToLower();
 		if (points.ContainsKey(year) && points[year].ContainsKey(month) && points[year][month].ContainsKey(day) && points[year][month][day].ContainsKey(nickLower) && points[year][month][day][nickLower].ContainsKey(key))
 		{
-			string value = points[year][month][day][nickLower][key].ToString();
-			return Convert.ToInt32(value);
+			return Convert.ToInt32(points[year][month][day][nickLower][key].ToString());
 		}
 
 		return 0;
@@ -82,10 +81,10 @@ public class GameManager
 		{
 			foreach (var pair in points[year][month][day])
 			{
-				string name2 = pair.Key;
+				string name = pair.Key;
 				if (pair.Value.ContainsKey("__name__"))
 				{
-					name2 = pair.Value["__name__"].ToString();
+					name = pair.Value["__name__"].ToString();
 				}
 				int point = 0;
 				if (pair.Value.ContainsKey(key))
@@ -93,11 +92,11 @@ public class GameManager
 					point = Convert.ToInt32(pair.Value[key].ToString());
 				}
 				// Add throws if two stored players map to the same display name, ignoring case.
-				dict.Add(name2, point);
+				dict.Add(name, point);
 			}
 		}
 
-		return dict.OrderByDescending((KeyValuePair<string, int> x) => x.Value).ToDictionary((KeyValuePair<string, int> x) => x.Key, (KeyValuePair<string, int> x) => x.Value);
+		return dict.OrderByDescending(x => x.Value).ToDictionary(x => x.Key, x => x.Value);
 	}
 
 	public Dictionary<string, int> getDailyTop(DateTime startTime, string key = "Point", int N = 0)
@@ -110,29 +109,29 @@ public class GameManager
 		{
 			foreach (var pair in points[year][month][day])
 			{
-				string name2 = pair.Key;
+				string name = pair.Key;
 				if (pair.Value.ContainsKey("__name__"))
 				{
-					name2 = pair.Value["__name__"].ToString();
+					name = pair.Value["__name__"].ToString();
 				}
 				int point = 0;
 				if (pair.Value.ContainsKey(key))
 				{
 					point = Convert.ToInt32(pair.Value[key].ToString());
 				}
-				dict.Add(name2, point);
+				dict.Add(name, point);
 			}
 		}
 
 		if (N <= 0)
 		{
-			return dict.OrderByDescending((KeyValuePair<string, int> x) => x.Value).ToDictionary((KeyValuePair<string, int> x) => x.Key, (KeyValuePair<string, int> x) => x.Value);
+			return dict.OrderByDescending(x => x.Value).ToDictionary(x => x.Key, x => x.Value);
 		}
 
 		// The sorted result is copied into a new Dictionary before Take. Enumeration order is
 		// relied on to keep the ranking, which holds only while entries are added and never
 		// removed.
-		return dict.OrderByDescending((KeyValuePair<string, int> x) => x.Value).ToDictionary((KeyValuePair<string, int> x) => x.Key, (KeyValuePair<string, int> x) => x.Value).Take(N).ToDictionary((KeyValuePair<string, int> x) => x.Key, (KeyValuePair<string, int> x) => x.Value);
+		return dict.OrderByDescending(x => x.Value).ToDictionary(x => x.Key, x => x.Value).Take(N).ToDictionary(x => x.Key, x => x.Value);
 	}
 
 	public Dictionary<string, int> getMonthlyTop(DateTime startTime, string key = "Point", int N = 0)
@@ -142,14 +141,14 @@ public class GameManager
 		Dictionary<string, int> dict = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
 		if (points.ContainsKey(year) && points[year].ContainsKey(month))
 		{
-			foreach (var item in points[year][month])
+			foreach (var day in points[year][month])
 			{
-				foreach (var pair in points[year][month][item.Key])
+				foreach (var pair in points[year][month][day.Key])
 				{
-					string name2 = pair.Key;
+					string name = pair.Key;
 					if (pair.Value.ContainsKey("__name__"))
 					{
-						name2 = pair.Value["__name__"].ToString();
+						name = pair.Value["__name__"].ToString();
 					}
 					int point = 0;
 					if (pair.Value.ContainsKey(key))
@@ -162,19 +161,19 @@ public class GameManager
 					if (dict.ContainsKey(pair.Key))
 					{
 						point += dict[pair.Key];
-						dict.Remove(name2);
+						dict.Remove(name);
 					}
-					dict.Add(name2, point);
+					dict.Add(name, point);
 				}
 			}
 		}
 
 		if (N <= 0)
 		{
-			return dict.OrderByDescending((KeyValuePair<string, int> x) => x.Value).ToDictionary((KeyValuePair<string, int> x) => x.Key, (KeyValuePair<string, int> x) => x.Value);
+			return dict.OrderByDescending(x => x.Value).ToDictionary(x => x.Key, x => x.Value);
 		}
 
-		return dict.OrderByDescending((KeyValuePair<string, int> x) => x.Value).ToDictionary((KeyValuePair<string, int> x) => x.Key, (KeyValuePair<string, int> x) => x.Value).Take(N).ToDictionary((KeyValuePair<string, int> x) => x.Key, (KeyValuePair<string, int> x) => x.Value);
+		return dict.OrderByDescending(x => x.Value).ToDictionary(x => x.Key, x => x.Value).Take(N).ToDictionary(x => x.Key, x => x.Value);
 	}
 
 	public Dictionary<string, int> getWeeklyTop(DateTime startTime, string key = "Point", int N = 0)
@@ -183,47 +182,47 @@ public class GameManager
 		int year = startTime.Year;
 		int month = startTime.Month;
 		int day = startTime.Day;
-		// The week runs Monday to Sunday. Sunday becomes 7, so on a Wednesday (3) the list holds
-		// Monday and Tuesday (num2 = 2), then Wednesday, then Thursday to Sunday (num = 4). Future
-		// days have no data yet, so they add nothing.
+		// The week runs Monday to Sunday. Sunday becomes 7, so on a Wednesday (3) the week holds
+		// Monday and Tuesday (daysBefore = 2), then Wednesday, then Thursday to Sunday (daysAfter =
+		// 4). Future days have no data yet, so they add nothing.
 		int dayOfWeek = (startTime.DayOfWeek == DayOfWeek.Sunday) ? 7 : (int)startTime.DayOfWeek;
-		int num = 7 - dayOfWeek;
-		int num2 = dayOfWeek - 1;
-		List<KeyValuePair<int, KeyValuePair<int, int>>> list = new List<KeyValuePair<int, KeyValuePair<int, int>>>();
+		int daysAfter = 7 - dayOfWeek;
+		int daysBefore = dayOfWeek - 1;
+		List<KeyValuePair<int, KeyValuePair<int, int>>> week = new List<KeyValuePair<int, KeyValuePair<int, int>>>();
 		// Days are built with AddDays, so a week that crosses a month or year boundary reads each
 		// day from the right year and month bucket.
-		for (; num2 > 0; num2--)
+		for (; daysBefore > 0; daysBefore--)
 		{
-			DateTime dateTime = startTime.AddDays(num2 * -1);
-			list.Add(new KeyValuePair<int, KeyValuePair<int, int>>(dateTime.Year, new KeyValuePair<int, int>(dateTime.Month, dateTime.Day)));
+			DateTime date = startTime.AddDays(daysBefore * -1);
+			week.Add(new KeyValuePair<int, KeyValuePair<int, int>>(date.Year, new KeyValuePair<int, int>(date.Month, date.Day)));
 		}
 
-		list.Add(new KeyValuePair<int, KeyValuePair<int, int>>(year, new KeyValuePair<int, int>(month, day)));
-		for (; num > 0; num--)
+		week.Add(new KeyValuePair<int, KeyValuePair<int, int>>(year, new KeyValuePair<int, int>(month, day)));
+		for (; daysAfter > 0; daysAfter--)
 		{
-			DateTime dateTime2 = startTime.AddDays(num);
-			list.Add(new KeyValuePair<int, KeyValuePair<int, int>>(dateTime2.Year, new KeyValuePair<int, int>(dateTime2.Month, dateTime2.Day)));
+			DateTime date = startTime.AddDays(daysAfter);
+			week.Add(new KeyValuePair<int, KeyValuePair<int, int>>(date.Year, new KeyValuePair<int, int>(date.Month, date.Day)));
 		}
 
-		foreach (KeyValuePair<int, KeyValuePair<int, int>> item in list)
+		foreach (KeyValuePair<int, KeyValuePair<int, int>> weekDay in week)
 		{
-			if (!points.ContainsKey(item.Key))
+			if (!points.ContainsKey(weekDay.Key))
 			{
 				continue;
 			}
 
-			KeyValuePair<int, int> value = item.Value;
-			if (!points[item.Key].ContainsKey(value.Key) || !points[item.Key][value.Key].ContainsKey(value.Value))
+			KeyValuePair<int, int> monthDay = weekDay.Value;
+			if (!points[weekDay.Key].ContainsKey(monthDay.Key) || !points[weekDay.Key][monthDay.Key].ContainsKey(monthDay.Value))
 			{
 				continue;
 			}
 
-			foreach (var pair in points[item.Key][value.Key][value.Value])
+			foreach (var pair in points[weekDay.Key][monthDay.Key][monthDay.Value])
 			{
-				string name2 = pair.Key;
+				string name = pair.Key;
 				if (pair.Value.ContainsKey("__name__"))
 				{
-					name2 = pair.Value["__name__"].ToString();
+					name = pair.Value["__name__"].ToString();
 				}
 				int point = 0;
 				if (pair.Value.ContainsKey(key))
@@ -233,18 +232,18 @@ public class GameManager
 				if (dict.ContainsKey(pair.Key))
 				{
 					point += dict[pair.Key];
-					dict.Remove(name2);
+					dict.Remove(name);
 				}
-				dict.Add(name2, point);
+				dict.Add(name, point);
 			}
 		}
 
 		if (N <= 0)
 		{
-			return dict.OrderByDescending((KeyValuePair<string, int> x) => x.Value).ToDictionary((KeyValuePair<string, int> x) => x.Key, (KeyValuePair<string, int> x) => x.Value);
+			return dict.OrderByDescending(x => x.Value).ToDictionary(x => x.Key, x => x.Value);
 		}
 
-		return dict.OrderByDescending((KeyValuePair<string, int> x) => x.Value).ToDictionary((KeyValuePair<string, int> x) => x.Key, (KeyValuePair<string, int> x) => x.Value).Take(N).ToDictionary((KeyValuePair<string, int> x) => x.Key, (KeyValuePair<string, int> x) => x.Value);
+		return dict.OrderByDescending(x => x.Value).ToDictionary(x => x.Key, x => x.Value).Take(N).ToDictionary(x => x.Key, x => x.Value);
 	}
 
 	public Dictionary<string, int> getYearlyTop(DateTime startTime, string key = "Point", int N = 0)
@@ -253,16 +252,16 @@ public class GameManager
 		Dictionary<string, int> dict = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
 		if (points.ContainsKey(year))
 		{
-			foreach (var item in points[year])
+			foreach (var month in points[year])
 			{
-				foreach (var item2 in points[year][item.Key])
+				foreach (var day in points[year][month.Key])
 				{
-					foreach (var pair in points[year][item.Key][item2.Key])
+					foreach (var pair in points[year][month.Key][day.Key])
 					{
-						string name2 = pair.Key;
+						string name = pair.Key;
 						if (pair.Value.ContainsKey("__name__"))
 						{
-							name2 = pair.Value["__name__"].ToString();
+							name = pair.Value["__name__"].ToString();
 						}
 						int point = 0;
 						if (pair.Value.ContainsKey(key))
@@ -272,9 +271,9 @@ public class GameManager
 						if (dict.ContainsKey(pair.Key))
 						{
 							point += dict[pair.Key];
-							dict.Remove(name2);
+							dict.Remove(name);
 						}
-						dict.Add(name2, point);
+						dict.Add(name, point);
 					}
 				}
 			}
@@ -282,10 +281,10 @@ public class GameManager
 
 		if (N <= 0)
 		{
-			return dict.OrderByDescending((KeyValuePair<string, int> x) => x.Value).ToDictionary((KeyValuePair<string, int> x) => x.Key, (KeyValuePair<string, int> x) => x.Value);
+			return dict.OrderByDescending(x => x.Value).ToDictionary(x => x.Key, x => x.Value);
 		}
 
-		return dict.OrderByDescending((KeyValuePair<string, int> x) => x.Value).ToDictionary((KeyValuePair<string, int> x) => x.Key, (KeyValuePair<string, int> x) => x.Value).Take(N).ToDictionary((KeyValuePair<string, int> x) => x.Key, (KeyValuePair<string, int> x) => x.Value);
+		return dict.OrderByDescending(x => x.Value).ToDictionary(x => x.Key, x => x.Value).Take(N).ToDictionary(x => x.Key, x => x.Value);
 	}
 
 	/// <summary>
@@ -300,29 +299,29 @@ public class GameManager
 			amount = 1;
 		}
 
-		Dictionary<string, int> dictionary = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
+		Dictionary<string, int> top = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
 		switch (type)
 		{
 		case "Weekly":
-			dictionary = getWeeklyTop(startTime, key, amount);
+			top = getWeeklyTop(startTime, key, amount);
 			break;
 		case "Monthly":
-			dictionary = getMonthlyTop(startTime, key, amount);
+			top = getMonthlyTop(startTime, key, amount);
 			break;
 		case "Yearly":
-			dictionary = getYearlyTop(startTime, key, amount);
+			top = getYearlyTop(startTime, key, amount);
 			break;
 		default:
-			dictionary = getDailyTop(startTime, key, amount);
+			top = getDailyTop(startTime, key, amount);
 			break;
 		}
 
 		string result = string.Empty;
-		if (dictionary.Count > 0)
+		if (top.Count > 0)
 		{
 			for (int i = 0; i < amount; i++)
 			{
-				if (i >= dictionary.Count)
+				if (i >= top.Count)
 				{
 					continue;
 				}
@@ -333,14 +332,14 @@ public class GameManager
 					color = colors[i].ToColor();
 				}
 
-				string text2 = $"\u0003{color}#{i + 1}: {dictionary.ElementAt(i).Key} [{dictionary.ElementAt(i).Value}]\u0003";
+				string entry = $"\u0003{color}#{i + 1}: {top.ElementAt(i).Key} [{top.ElementAt(i).Value}]\u0003";
 				if (result.isNull())
 				{
-					result = text2;
+					result = entry;
 				}
 				else
 				{
-					result = result + " " + text2;
+					result = result + " " + entry;
 				}
 			}
 		}
@@ -359,72 +358,72 @@ public class GameManager
 			amount = 1;
 		}
 
-		Dictionary<string, int> dictionary = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
-		string text = string.Empty;
+		Dictionary<string, int> top = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
+		string period = string.Empty;
 		switch (type)
 		{
 		case "Weekly":
-			text = "[Bu Hafta] ";
-			dictionary = getWeeklyTop(DateTime.Now, key);
+			period = "[Bu Hafta] ";
+			top = getWeeklyTop(DateTime.Now, key);
 			break;
 		case "Monthly":
-			text = "[Bu Ay] ";
-			dictionary = getMonthlyTop(DateTime.Now, key);
+			period = "[Bu Ay] ";
+			top = getMonthlyTop(DateTime.Now, key);
 			break;
 		case "Yearly":
-			text = "[Bu Yıl] ";
-			dictionary = getYearlyTop(DateTime.Now, key);
+			period = "[Bu Yıl] ";
+			top = getYearlyTop(DateTime.Now, key);
 			break;
 		default:
-			text = "[Bu Gün] ";
-			dictionary = getDailyTop(DateTime.Now, key);
+			period = "[Bu Gün] ";
+			top = getDailyTop(DateTime.Now, key);
 			break;
 		}
 
-		if (dictionary.Count > 0)
+		if (top.Count > 0)
 		{
 			// Runs amount + 1 times so that the chunk count always covers amount entries. Once i *
-			// 10 passes amount, num becomes zero or negative and the chunk stays empty, so nothing
+			// 10 passes amount, count becomes zero or negative and the chunk stays empty, so nothing
 			// is sent for it.
 			for (int i = 0; i < amount + 1; i++)
 			{
-				string text2 = string.Empty;
-				int num = 10;
-				if (i * 10 + num > amount)
+				string line = string.Empty;
+				int count = 10;
+				if (i * 10 + count > amount)
 				{
-					num = amount - i * 10;
+					count = amount - i * 10;
 				}
 
-				for (int j = 0; j < num; j++)
+				for (int j = 0; j < count; j++)
 				{
-					int num2 = i * 10 + j;
-					if (num2 >= dictionary.Count)
+					int rank = i * 10 + j;
+					if (rank >= top.Count)
 					{
 						continue;
 					}
 
-					string text3 = "01";
-					// Colours follow the overall rank num2, not the place within the chunk, so
+					string color = "01";
+					// Colours follow the overall rank, not the place within the chunk, so
 					// entries beyond the colour list fall back to "01".
-					if (num2 < colors.Count)
+					if (rank < colors.Count)
 					{
-						text3 = colors[num2].ToColor();
+						color = colors[rank].ToColor();
 					}
 
-					string text4 = $"\u0003{text3}#{j + 1}: {dictionary.ElementAt(num2).Key} [{dictionary.ElementAt(num2).Value}]\u0003";
-					if (string.IsNullOrEmpty(text2))
+					string entry = $"\u0003{color}#{j + 1}: {top.ElementAt(rank).Key} [{top.ElementAt(rank).Value}]\u0003";
+					if (string.IsNullOrEmpty(line))
 					{
-						text2 = text4;
+						line = entry;
 					}
 					else
 					{
-						text2 = text2 + " " + text4;
+						line = line + " " + entry;
 					}
 				}
 
-				if (!string.IsNullOrEmpty(text2))
+				if (!string.IsNullOrEmpty(line))
 				{
-					socket.SendMessage(Socket.ChanType.Game, text + text2);
+					socket.SendMessage(Socket.ChanType.Game, period + line);
 				}
 			}
 		}
@@ -434,7 +433,7 @@ public class GameManager
 	{
 		int year = DateTime.Now.Year;
 		int month = DateTime.Now.Month;
-		int num = 0;
+		int sum = 0;
 		string nickLower = user.getNick().ToLower();
 		if (points.ContainsKey(year) && points[year].ContainsKey(month))
 		{
@@ -443,13 +442,12 @@ public class GameManager
 			{
 				if (points[year][month].ContainsKey(i) && points[year][month][i].ContainsKey(nickLower) && points[year][month][i][nickLower].ContainsKey(key))
 				{
-					string value = points[year][month][i][nickLower][key].ToString();
-					num += Convert.ToInt32(value);
+					sum += Convert.ToInt32(points[year][month][i][nickLower][key].ToString());
 				}
 			}
 		}
 
-		return num;
+		return sum;
 	}
 
 	/// <summary>
@@ -462,38 +460,37 @@ public class GameManager
 		int month = DateTime.Now.Month;
 		int day = DateTime.Now.Day;
 		int dayOfWeek = (DateTime.Now.DayOfWeek == DayOfWeek.Sunday) ? 7 : (int)DateTime.Now.DayOfWeek;
-		int num = 7 - dayOfWeek;
-		int num2 = dayOfWeek - 1;
-		List<KeyValuePair<int, KeyValuePair<int, int>>> list = new List<KeyValuePair<int, KeyValuePair<int, int>>>();
-		for (; num2 > 0; num2--)
+		int daysAfter = 7 - dayOfWeek;
+		int daysBefore = dayOfWeek - 1;
+		List<KeyValuePair<int, KeyValuePair<int, int>>> week = new List<KeyValuePair<int, KeyValuePair<int, int>>>();
+		for (; daysBefore > 0; daysBefore--)
 		{
-			DateTime dateTime = DateTime.Now.AddDays(num2 * -1);
-			list.Add(new KeyValuePair<int, KeyValuePair<int, int>>(dateTime.Year, new KeyValuePair<int, int>(dateTime.Month, dateTime.Day)));
+			DateTime date = DateTime.Now.AddDays(daysBefore * -1);
+			week.Add(new KeyValuePair<int, KeyValuePair<int, int>>(date.Year, new KeyValuePair<int, int>(date.Month, date.Day)));
 		}
 
-		list.Add(new KeyValuePair<int, KeyValuePair<int, int>>(year, new KeyValuePair<int, int>(month, day)));
-		for (; num > 0; num--)
+		week.Add(new KeyValuePair<int, KeyValuePair<int, int>>(year, new KeyValuePair<int, int>(month, day)));
+		for (; daysAfter > 0; daysAfter--)
 		{
-			DateTime dateTime2 = DateTime.Now.AddDays(num);
-			list.Add(new KeyValuePair<int, KeyValuePair<int, int>>(dateTime2.Year, new KeyValuePair<int, int>(dateTime2.Month, dateTime2.Day)));
+			DateTime date = DateTime.Now.AddDays(daysAfter);
+			week.Add(new KeyValuePair<int, KeyValuePair<int, int>>(date.Year, new KeyValuePair<int, int>(date.Month, date.Day)));
 		}
 
 		string nick = user.getNick().ToLower();
-		int num3 = 0;
-		foreach (KeyValuePair<int, KeyValuePair<int, int>> item in list)
+		int sum = 0;
+		foreach (KeyValuePair<int, KeyValuePair<int, int>> weekDay in week)
 		{
-			if (points.ContainsKey(item.Key))
+			if (points.ContainsKey(weekDay.Key))
 			{
-				KeyValuePair<int, int> value = item.Value;
-				if (points[item.Key].ContainsKey(value.Key) && points[item.Key][value.Key].ContainsKey(value.Value) && points[item.Key][value.Key][value.Value].ContainsKey(nick) && points[item.Key][value.Key][value.Value][nick].ContainsKey(key))
+				KeyValuePair<int, int> monthDay = weekDay.Value;
+				if (points[weekDay.Key].ContainsKey(monthDay.Key) && points[weekDay.Key][monthDay.Key].ContainsKey(monthDay.Value) && points[weekDay.Key][monthDay.Key][monthDay.Value].ContainsKey(nick) && points[weekDay.Key][monthDay.Key][monthDay.Value][nick].ContainsKey(key))
 				{
-					string value2 = points[item.Key][value.Key][value.Value][nick][key].ToString();
-					num3 += Convert.ToInt32(value2);
+					sum += Convert.ToInt32(points[weekDay.Key][monthDay.Key][monthDay.Value][nick][key].ToString());
 				}
 			}
 		}
 
-		return num3;
+		return sum;
 	}
 
 	/// <summary>
@@ -561,29 +558,29 @@ public class GameManager
 					}
 					else
 					{
-						Dictionary<string, object> dictionary = new Dictionary<string, object>();
-						dictionary.Add(key, value);
-						points[year][month][day].Add(nickLower, dictionary);
+						Dictionary<string, object> fields = new Dictionary<string, object>();
+						fields.Add(key, value);
+						points[year][month][day].Add(nickLower, fields);
 					}
 				}
 				else
 				{
-					Dictionary<string, object> dictionary2 = new Dictionary<string, object>();
-					dictionary2.Add(key, value);
-					Dictionary<string, Dictionary<string, object>> dictionary3 = new Dictionary<string, Dictionary<string, object>>();
-					dictionary3.Add(nickLower, dictionary2);
-					points[year][month].Add(day, dictionary3);
+					Dictionary<string, object> fields = new Dictionary<string, object>();
+					fields.Add(key, value);
+					Dictionary<string, Dictionary<string, object>> players = new Dictionary<string, Dictionary<string, object>>();
+					players.Add(nickLower, fields);
+					points[year][month].Add(day, players);
 				}
 			}
 			else
 			{
-				Dictionary<string, object> dictionary4 = new Dictionary<string, object>();
-				dictionary4.Add(key, value);
-				Dictionary<string, Dictionary<string, object>> dictionary5 = new Dictionary<string, Dictionary<string, object>>();
-				dictionary5.Add(nickLower, dictionary4);
-				Dictionary<int, Dictionary<string, Dictionary<string, object>>> dictionary6 = new Dictionary<int, Dictionary<string, Dictionary<string, object>>>();
-				dictionary6.Add(day, dictionary5);
-				points[year].Add(month, dictionary6);
+				Dictionary<string, object> fields = new Dictionary<string, object>();
+				fields.Add(key, value);
+				Dictionary<string, Dictionary<string, object>> players = new Dictionary<string, Dictionary<string, object>>();
+				players.Add(nickLower, fields);
+				Dictionary<int, Dictionary<string, Dictionary<string, object>>> days = new Dictionary<int, Dictionary<string, Dictionary<string, object>>>();
+				days.Add(day, players);
+				points[year].Add(month, days);
 				// Pruning runs only when the first entry of a new month is written within a year
 				// that already exists. The first write of a new year goes through the outer else
 				// and never prunes.
@@ -592,15 +589,15 @@ public class GameManager
 		}
 		else
 		{
-			Dictionary<string, object> dictionary7 = new Dictionary<string, object>();
-			dictionary7.Add(key, value);
-			Dictionary<string, Dictionary<string, object>> dictionary8 = new Dictionary<string, Dictionary<string, object>>();
-			dictionary8.Add(nickLower, dictionary7);
-			Dictionary<int, Dictionary<string, Dictionary<string, object>>> dictionary9 = new Dictionary<int, Dictionary<string, Dictionary<string, object>>>();
-			dictionary9.Add(day, dictionary8);
-			Dictionary<int, Dictionary<int, Dictionary<string, Dictionary<string, object>>>> dictionary10 = new Dictionary<int, Dictionary<int, Dictionary<string, Dictionary<string, object>>>>();
-			dictionary10.Add(month, dictionary9);
-			points.Add(year, dictionary10);
+			Dictionary<string, object> fields = new Dictionary<string, object>();
+			fields.Add(key, value);
+			Dictionary<string, Dictionary<string, object>> players = new Dictionary<string, Dictionary<string, object>>();
+			players.Add(nickLower, fields);
+			Dictionary<int, Dictionary<string, Dictionary<string, object>>> days = new Dictionary<int, Dictionary<string, Dictionary<string, object>>>();
+			days.Add(day, players);
+			Dictionary<int, Dictionary<int, Dictionary<string, Dictionary<string, object>>>> months = new Dictionary<int, Dictionary<int, Dictionary<string, Dictionary<string, object>>>>();
+			months.Add(month, days);
+			points.Add(year, months);
 		}
 
 		if (save)
@@ -616,30 +613,30 @@ public class GameManager
 			return;
 		}
 
-		foreach (int key in points.Keys)
+		foreach (int year in points.Keys)
 		{
-			foreach (int item in points[key].Keys)
+			foreach (int monthOfYear in points[year].Keys)
 			{
-				// If the parse fails, result stays DateTime.MinValue, which gives a huge month
+				// If the parse fails, monthStart stays DateTime.MinValue, which gives a huge month
 				// gap, so that month is removed.
-				DateTime.TryParseExact($"1-{item}-{key}", "d-M-yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out var result);
+				DateTime.TryParseExact($"1-{monthOfYear}-{year}", "d-M-yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out var monthStart);
 				// Months are counted as whole calendar steps, so with the current month at 7,
 				// month 3 (diff 4) is dropped and month 4 (diff 3) is kept. The month parameter is
 				// not read; the limit is the literal 3.
-				if (DateTime.Now > result && (DateTime.Now.Year - result.Year) * 12 + DateTime.Now.Month - result.Month > 3)
+				if (DateTime.Now > monthStart && (DateTime.Now.Year - monthStart.Year) * 12 + DateTime.Now.Month - monthStart.Month > 3)
 				{
-					points[key].Remove(item);
+					points[year].Remove(monthOfYear);
 				}
 				// Months left with no days are dropped too, so an emptied year can then be removed
 				// below.
-				if (points[key].ContainsKey(item) && points[key][item].Count <= 0)
+				if (points[year].ContainsKey(monthOfYear) && points[year][monthOfYear].Count <= 0)
 				{
-					points[key].Remove(item);
+					points[year].Remove(monthOfYear);
 				}
 			}
-			if (points[key].Count <= 0)
+			if (points[year].Count <= 0)
 			{
-				points.Remove(key);
+				points.Remove(year);
 			}
 		}
 	}
