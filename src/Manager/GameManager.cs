@@ -620,10 +620,9 @@ public class GameManager
 				// If the parse fails, monthStart stays DateTime.MinValue, which gives a huge month
 				// gap, so that month is removed.
 				DateTime.TryParseExact($"1-{monthOfYear}-{year}", "d-M-yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out var monthStart);
-				// Months are counted as whole calendar steps, so with the current month at 7,
-				// month 3 (diff 4) is dropped and month 4 (diff 3) is kept. The month parameter is
-				// not read; the limit is the literal 3.
-				if (DateTime.Now > monthStart && (DateTime.Now.Year - monthStart.Year) * 12 + DateTime.Now.Month - monthStart.Month > 3)
+				// Months are counted as whole calendar steps, so with the current month at 7 and
+				// the default limit of 3, month 3 (diff 4) is dropped and month 4 (diff 3) is kept.
+				if (DateTime.Now > monthStart && (DateTime.Now.Year - monthStart.Year) * 12 + DateTime.Now.Month - monthStart.Month > month)
 				{
 					points[year].Remove(monthOfYear);
 				}
