@@ -47,11 +47,11 @@ public class CommandManager
 		Add(command, delay);
 		if (_commandDatabase.ContainsKey(command))
 		{
-			foreach (var text in commands)
+			foreach (var child in commands)
 			{
-				if (!_childDatabase.ContainsKey(text))
+				if (!_childDatabase.ContainsKey(child))
 				{
-					_childDatabase.Add(text, command);
+					_childDatabase.Add(child, command);
 				}
 			}
 		}
@@ -158,24 +158,24 @@ public class CommandManager
 	public int left(string command)
 	{
 		command = GetMainCommand(command);
-		double num = 0.0;
-		DateTime dateTime = DateTime.Now.AddDays(-1.0);
+		double delay = 0.0;
+		DateTime used = DateTime.Now.AddDays(-1.0);
 		if (_commandDatabase.ContainsKey(command))
 		{
 			if (_commandDatabase[command].ContainsKey("delay"))
 			{
-				num = Convert.ToDouble(_commandDatabase[command]["delay"].ToString());
+				delay = Convert.ToDouble(_commandDatabase[command]["delay"].ToString());
 			}
 			if (_commandDatabase[command].ContainsKey("used"))
 			{
-				dateTime = (DateTime)_commandDatabase[command]["used"];
+				used = (DateTime)_commandDatabase[command]["used"];
 			}
 		}
-		if (num - (DateTime.Now - dateTime).TotalSeconds <= 0.0)
+		if (delay - (DateTime.Now - used).TotalSeconds <= 0.0)
 		{
 			return 0;
 		}
-		return Convert.ToInt32(num - (DateTime.Now - dateTime).TotalSeconds);
+		return Convert.ToInt32(delay - (DateTime.Now - used).TotalSeconds);
 	}
 
 	/// <summary>
