@@ -46,8 +46,8 @@ namespace SocketEngine.Manager
             if (Environment.OSVersion.Platform == PlatformID.Win32NT)
                 while (true)
                     Console.ReadKey();
-            // Blocks this thread forever; a value of -1 means an infinite wait.
-            Thread.Sleep(-1);
+            // Blocks this thread forever.
+            Thread.Sleep(Timeout.Infinite);
         }
     }
 }
