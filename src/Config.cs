@@ -193,58 +193,58 @@ namespace SocketEngine
                 if (keys.Length > 0)
                 {
                     List<object> comparedKeys = new();
-                    int lOPkey = 0, i = 0;
-                    bool _cat = false;
+                    int depth = 0, i = 0;
+                    bool categoryExists = false;
 
                     if (_config.ContainsKey(category))
                     {
                         Dictionary<string, object> _object = JsonSerializer.Deserialize<Dictionary<string, object>>(_config[category].ToString());
-                        _cat = true;
+                        categoryExists = true;
                         // comparedKeys collects the existing levels, outermost first, as
                         // single-entry {key: subtree} dictionaries for the rebuild below.
                         comparedKeys.Add(new Dictionary<string, object> { { category, _config[category] } });
 
                         // A scalar on the path is not descended into; the new chain replaces it.
-                        while (_object.ContainsKey(keys[lOPkey].ToString()) && isDictionary(_object[keys[lOPkey].ToString()]))
+                        while (_object.ContainsKey(keys[depth].ToString()) && isDictionary(_object[keys[depth].ToString()]))
                         {
                             // The final key is never descended into, because it is the one being
                             // overwritten.
-                            if (lOPkey == keys.Length - 1)
+                            if (depth == keys.Length - 1)
                             {
                                 break;
                             }
 
-                            comparedKeys.Add(new Dictionary<string, object> { { keys[lOPkey].ToString(), _object[keys[lOPkey].ToString()] } });
+                            comparedKeys.Add(new Dictionary<string, object> { { keys[depth].ToString(), _object[keys[depth].ToString()] } });
 
-                            _object = JsonSerializer.Deserialize<Dictionary<string, object>>(_object[keys[lOPkey].ToString()].ToString());
+                            _object = JsonSerializer.Deserialize<Dictionary<string, object>>(_object[keys[depth].ToString()].ToString());
 
-                            lOPkey++;
+                            depth++;
                         }
                     }
 
-                    List<object> _unknown = new();
+                    List<object> newLevels = new();
 
-                    if (lOPkey < keys.Length - 1 || !_cat)
+                    if (depth < keys.Length - 1 || !categoryExists)
                     {
                         // Builds the missing tail of the path from the innermost key outward, each
-                        // new level wrapping the previous one. _unknown.Last() ends up as the
+                        // new level wrapping the previous one. newLevels.Last() ends up as the
                         // outermost new node.
-                        for (i = keys.Length - 1; i >= lOPkey; i--)
+                        for (i = keys.Length - 1; i >= depth; i--)
                         {
-                            object _nKA = _endValue;
+                            object inner = _endValue;
                             if (i < keys.Length - 1)
                             {
-                                _nKA = _unknown[keys.Length - 1 - (i + 1)];
+                                inner = newLevels[keys.Length - 1 - (i + 1)];
                             }
 
-                            _unknown.Add(new Dictionary<string, object>() { { keys[i].ToString(), _nKA } });
+                            newLevels.Add(new Dictionary<string, object>() { { keys[i].ToString(), inner } });
                         }
 
                         // With no existing category, the new chain is wrapped in the category as
                         // well.
-                        if (!_cat)
+                        if (!categoryExists)
                         {
-                            _unknown.Add(new Dictionary<string, object>() { { category, _unknown.Last() } });
+                            newLevels.Add(new Dictionary<string, object>() { { category, newLevels.Last() } });
                         }
                     }
 
@@ -256,46 +256,45 @@ namespace SocketEngine
                         // any old entry with that key.
                         while (i >= 0)
                         {
-                            Dictionary<string, object> _value = toDictionary(comparedKeys[i]);
-                            Dictionary<string, object> nValue = toDictionary(_value.First().Value);
-                            Dictionary<string, object> medKC = new();
-                            medKC.Add(keys.Last().ToString(), _endValue);
+                            Dictionary<string, object> level = toDictionary(comparedKeys[i]);
+                            Dictionary<string, object> children = toDictionary(level.First().Value);
+                            Dictionary<string, object> child = new();
+                            child.Add(keys.Last().ToString(), _endValue);
 
-                            if (_unknown.Count > 0)
+                            if (newLevels.Count > 0)
                             {
-                                medKC = toDictionary(_unknown.Last());
+                                child = toDictionary(newLevels.Last());
                             }
 
                             if (i < comparedKeys.Count - 1)
                             {
-                                medKC = toDictionary(comparedKeys[i + 1]);
+                                child = toDictionary(comparedKeys[i + 1]);
                             }
 
-                            if (nValue.ContainsKey(medKC.First().Key))
+                            if (children.ContainsKey(child.First().Key))
                             {
-                                nValue.Remove(medKC.First().Key);
+                                children.Remove(child.First().Key);
                             }
 
-                            nValue.Add(medKC.First().Key, medKC.First().Value);
-                            comparedKeys[i] = new Dictionary<string, object>() { { _value.First().Key, nValue } };
+                            children.Add(child.First().Key, child.First().Value);
+                            comparedKeys[i] = new Dictionary<string, object>() { { level.First().Key, children } };
                             i--;
                         }
 
-                        Dictionary<string, object> _nValue = new();
-                        _nValue = toDictionary(comparedKeys.First());
-                        if (_config.ContainsKey(_nValue.First().Key))
+                        Dictionary<string, object> merged = toDictionary(comparedKeys.First());
+                        if (_config.ContainsKey(merged.First().Key))
                         {
-                            _config.Remove(_nValue.First().Key);
+                            _config.Remove(merged.First().Key);
                         }
 
-                        _config.Add(_nValue.First().Key, _nValue.First().Value);
+                        _config.Add(merged.First().Key, merged.First().Value);
                     }
                     else
                     {
-                        if (_unknown.Count > 0)
+                        if (newLevels.Count > 0)
                         {
-                            Dictionary<string, object> _nValue = toDictionary(_unknown.Last());
-                            _config.Add(_nValue.First().Key, _nValue.First().Value);
+                            Dictionary<string, object> merged = toDictionary(newLevels.Last());
+                            _config.Add(merged.First().Key, merged.First().Value);
                         }
                     }
                 }
@@ -331,8 +330,7 @@ namespace SocketEngine
             }
             // The whole cache is written back indented, so key order and formatting in the file
             // follow the serializer.
-            string _json_ = JsonSerializer.Serialize(_config, new JsonSerializerOptions { WriteIndented = true });
-            File.WriteAllText(_file, _json_);
+            File.WriteAllText(_file, JsonSerializer.Serialize(_config, new JsonSerializerOptions { WriteIndented = true }));
         }
 
         /// <summary>
