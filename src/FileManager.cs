@@ -14,18 +14,18 @@ namespace SocketEngine
         {
             if (File.Exists(file))
             {
-                string[] str = new string[0];
+                string[] lines = new string[0];
 
                 try
                 {
-                    str = File.ReadAllLines(file);
+                    lines = File.ReadAllLines(file);
                 }
                 catch
                 {
                     return 0;
                 }
 
-                return str.Length;
+                return lines.Length;
             }
             return 0;
         }
@@ -55,14 +55,14 @@ namespace SocketEngine
         {
             if (File.Exists(file))
             {
-                string[] str = new string[0];
+                string[] lines = new string[0];
                 try
                 {
-                    str = File.ReadAllLines(file);
+                    lines = File.ReadAllLines(file);
                 }
                 catch { }
 
-                if (str.Length > 0)
+                if (lines.Length > 0)
                 {
                     if (extra.Length > 0)
                     {
@@ -75,10 +75,10 @@ namespace SocketEngine
                                 return null;
                             }
 
-                            if (Convert.ToInt32(extra[0]) <= str.Length)
+                            if (Convert.ToInt32(extra[0]) <= lines.Length)
                             {
                                 readn = Convert.ToInt32(extra[0]);
-                                return str[(int)readn - 1];
+                                return lines[(int)readn - 1];
                             }
                             readn = null;
                             return null;
@@ -97,34 +97,34 @@ namespace SocketEngine
 
                                 if (Regex.IsMatch(parameters, "^s$"))
                                 {
-                                    for (; startPoint < str.Length; startPoint++)
+                                    for (; startPoint < lines.Length; startPoint++)
                                     {
-                                        if (str[startPoint].ToString().StartsWith(extra[1].ToString(), StringComparison.OrdinalIgnoreCase))
+                                        if (lines[startPoint].StartsWith(extra[1].ToString(), StringComparison.OrdinalIgnoreCase))
                                         {
                                             readn = startPoint;
-                                            return str[startPoint];
+                                            return lines[startPoint];
                                         }
                                     }
                                 }
                                 else if (Regex.IsMatch(parameters, "^w$"))
                                 {
-                                    for (; startPoint < str.Length; startPoint++)
+                                    for (; startPoint < lines.Length; startPoint++)
                                     {
-                                        if (Regex.IsMatch(str[startPoint], WildCardToRegular(extra[1].ToString()), RegexOptions.IgnoreCase))
+                                        if (Regex.IsMatch(lines[startPoint], WildCardToRegular(extra[1].ToString()), RegexOptions.IgnoreCase))
                                         {
                                             readn = startPoint;
-                                            return str[startPoint];
+                                            return lines[startPoint];
                                         }
                                     }
                                 }
                                 else if (Regex.IsMatch(parameters, "^r$"))
                                 {
-                                    for (; startPoint < str.Length; startPoint++)
+                                    for (; startPoint < lines.Length; startPoint++)
                                     {
-                                        if (Regex.IsMatch(str[startPoint], extra[1].ToString(), RegexOptions.IgnoreCase))
+                                        if (Regex.IsMatch(lines[startPoint], extra[1].ToString(), RegexOptions.IgnoreCase))
                                         {
                                             readn = startPoint;
-                                            return str[startPoint];
+                                            return lines[startPoint];
                                         }
                                     }
                                 }
@@ -138,8 +138,8 @@ namespace SocketEngine
                     else
                     {
                         var random = new Random();
-                        readn = random.Next(0, str.Length);
-                        return str[(int)readn];
+                        readn = random.Next(0, lines.Length);
+                        return lines[(int)readn];
                     }
                 }
             }
@@ -387,17 +387,17 @@ namespace SocketEngine
         {
             if (File.Exists(file))
             {
-                string[] str = new string[0];
+                string[] lines = new string[0];
 
                 try
                 {
-                    str = File.ReadAllLines(file);
+                    lines = File.ReadAllLines(file);
                 }
                 catch { throw; }
 
                 Dictionary<string, Dictionary<string, string>> dictionarys = new Dictionary<string, Dictionary<string, string>>(StringComparer.OrdinalIgnoreCase);
                 string current = null;
-                foreach (var line in str)
+                foreach (var line in lines)
                 {
                     // Lines starting with ";" are comments. Key lines that appear before any
                     // section header are dropped.

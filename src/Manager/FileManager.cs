@@ -110,7 +110,7 @@ namespace SocketEngine.Manager
                                         // "ABC".
                                         for (; i < lines.Length; i++)
                                         {
-                                            if (lines[i].ToString().StartsWith(extra[1].ToString(),
+                                            if (lines[i].StartsWith(extra[1].ToString(),
                                                     StringComparison.OrdinalIgnoreCase))
                                             {
                                                 readn = i;
