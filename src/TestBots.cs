@@ -9,7 +9,7 @@ namespace SocketEngine
     {
         public TestBot1(string ID, int tries = 99) : base(ID, tries)
         {
-            // The second argument's meaning is defined by the base Socket class, not shown here;
+            // The second argument is the command's cooldown in seconds;
             // each bot registers its own keys, and "test" is registered by both TestBot1 and
             // TestBot2 with different values.
             cmd.Add("test", 10);
