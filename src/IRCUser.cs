@@ -190,8 +190,7 @@ namespace SocketEngine
         /// </summary>
         public override int GetHashCode()
         {
-            int hashCode = _nick.GetHashCode();
-            return hashCode;
+            return _nick.GetHashCode();
         }
     }
 }
