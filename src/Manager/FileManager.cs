@@ -431,8 +431,8 @@ namespace SocketEngine.Manager
                         }
                         else if (thisSegment != null && variable.Success)
                         {
-                            Dictionary<string, string> dummy = new();
-                            dummy.Add(variable.Groups[1].Value, variable.Groups[2].Value);
+                            Dictionary<string, string> entries = new();
+                            entries.Add(variable.Groups[1].Value, variable.Groups[2].Value);
                             if (_result.ContainsKey(thisSegment))
                             {
                                 if (_result[thisSegment].ContainsKey(variable.Groups[1].Value))
@@ -446,7 +446,7 @@ namespace SocketEngine.Manager
                             }
                             else
                             {
-                                _result.Add(thisSegment, dummy);
+                                _result.Add(thisSegment, entries);
                             }
                         }
                     }
